@@ -1,0 +1,11 @@
+namespace Engine
+{
+    public class BonusMachine
+    {
+		
+	    public BonusMachine()
+	    {
+		    
+	    }
+    }
+}

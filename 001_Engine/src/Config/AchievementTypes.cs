@@ -1,0 +1,18 @@
+namespace Engine.Config
+{
+	public enum AchievementAction {
+		Spin,
+		Collect,
+		Win,
+		FreeSpin,
+		FiveOfKind,
+		BigWin,
+		MegaWin,
+		EpicWin
+	}
+
+	public enum AchievementProgress {
+		Increment,
+		Reset
+	}
+}

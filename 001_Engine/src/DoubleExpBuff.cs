@@ -1,0 +1,7 @@
+namespace Engine
+{
+    public class DoubleExpBuff : Buff
+    {
+        public DoubleExpBuff() : base() { }
+    }
+}

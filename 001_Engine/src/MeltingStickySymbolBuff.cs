@@ -1,0 +1,13 @@
+namespace Engine
+{
+    public class MeltingStickySymbolBuff : StickySymbolBuff
+    {
+        public MeltingStickySymbolBuff()
+        {
+        }
+
+        public int TotalTurns { get; set; }
+
+        public int TurnsRemaining { get; set; }
+    }
+}

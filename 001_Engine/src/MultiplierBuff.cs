@@ -1,0 +1,11 @@
+namespace Engine
+{
+    public class MultiplierBuff : ResourceInflowBuff
+    {
+        public MultiplierBuff()
+        {
+        }
+
+        public double ResourceMultiplier { get; set; }
+    }
+}

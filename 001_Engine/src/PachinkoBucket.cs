@@ -1,0 +1,8 @@
+namespace Engine
+{
+    public class PachinkoBucket
+    {
+        public Resource UnscaledWin;
+        public string BucketName;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Engine
+{
+    public class PachinkoReward
+    {
+        public Resource Reward;
+        public int RewardMultiplied;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Engine
+{
+    public class PickRandomResult
+    {
+        public Resource UnscaledWin;
+        public bool ScaleResult;
+        public float Weight;
+    }
+}

@@ -1,0 +1,12 @@
+namespace Engine
+{
+    public enum Platform
+    {
+        Unknown,
+        IOS,
+        Android,
+        Amazon,
+        Web,
+        WebGL
+    }
+}

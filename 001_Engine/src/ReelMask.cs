@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace Engine
+{
+    public class ReelMask : List<Boolean>
+    {
+        public ReelMask() : base()
+        {
+
+        }
+    }
+}

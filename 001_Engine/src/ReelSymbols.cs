@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Engine
+{
+	public class ReelSymbols : List<Symbol>
+	{
+		public ReelSymbols() : base()
+		{
+		}
+	}
+}

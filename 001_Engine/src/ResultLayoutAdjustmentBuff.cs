@@ -1,0 +1,10 @@
+namespace Engine
+{
+	public class ResultLayoutAdjustmentBuff : Buff
+	{
+		public ResultLayoutAdjustmentBuff() : base ()
+		{
+
+		}
+	}
+}

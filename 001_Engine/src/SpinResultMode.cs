@@ -1,0 +1,9 @@
+namespace Engine
+{
+    public enum SpinResultMode
+    {
+        Neutral,
+        Down,
+        Up
+    }
+}

@@ -1,0 +1,13 @@
+namespace Engine
+{
+    public class SpinResultWeights
+    {
+        public ResultType Type;
+        public float UpWeight;
+        public float NeutralWeight;
+        public float DownWeight;
+        public SpinResultWeights()
+        {
+        }
+    }
+}

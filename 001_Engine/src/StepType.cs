@@ -1,0 +1,9 @@
+namespace Engine
+{
+    public enum StepType
+    {
+        Standard,
+        WithinDeath,
+        Death
+    }
+}

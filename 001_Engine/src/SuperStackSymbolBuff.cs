@@ -1,0 +1,9 @@
+namespace Engine
+{
+    public class SuperStackSymbolBuff : StickySymbolBuff
+    {
+        public SuperStackSymbolBuff()
+        {
+        }
+    }
+}

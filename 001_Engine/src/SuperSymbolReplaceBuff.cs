@@ -1,0 +1,9 @@
+namespace Engine
+{
+    public class SuperSymbolReplaceBuff : StickySymbolBuff
+    {
+        public SuperSymbolReplaceBuff()
+        {
+        }
+    }
+}

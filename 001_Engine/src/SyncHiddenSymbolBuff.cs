@@ -1,0 +1,9 @@
+namespace Engine
+{
+    public class SyncHiddenSymbolBuff : StickySymbolBuff
+    {
+        public SyncHiddenSymbolBuff()
+        {
+        }
+    }
+}

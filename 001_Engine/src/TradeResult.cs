@@ -1,0 +1,8 @@
+namespace Engine
+{
+    public class TradeResult : Winning
+    {
+        public TradeResult()
+        { }
+    }
+}

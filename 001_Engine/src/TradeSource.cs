@@ -1,0 +1,8 @@
+namespace Engine
+{
+    public class TradeSource : Winning
+    {
+        public TradeSource()
+        { }
+    }
+}

@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+
+namespace Engine
+{
+    public class WeightedMachineLayout : List<WeightedReelLayout>
+    {
+        public WeightedMachineLayout()
+        {
+        }
+
+        public int GetTotalStops(double luckFactor)
+        {
+            int total = 1;
+            foreach (var reelLayout in this)
+            {
+                total *= reelLayout.GetTotalStops(luckFactor);
+            }
+            return total;
+        }
+
+        public int GetStopsSum(double luckFactor)
+        {
+            int total = 0;
+            foreach (var reelLayout in this)
+            {
+                total += reelLayout.GetTotalStops(luckFactor);
+            }
+            return total;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Generic ad configuration.
+/// </summary>
+public class AdConfig
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Applovin configuration
+/// </summary>
+public class ApplovinConfig : AdConfig
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace BelveTec
+{
+    public class RPCloud
+    {
+    }
+}

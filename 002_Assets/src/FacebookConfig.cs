@@ -1,0 +1,17 @@
+/// <summary>
+/// FacebookConfig
+/// </summary>
+public class FacebookConfig
+{
+	public FacebookConfig()
+    {
+	}
+	
+	/// <summary>
+	/// The amount of credits granted on signup
+	/// </summary>
+	public double CreditGrantOnSignup {
+		get;
+		set;
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class HideIfNotWeb : MonoBehaviour
+{
+    // Use this for initialization
+    void Start()
+    {
+        this.gameObject.SetActive(false);
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Generic metric configuration
+/// </summary>
+public class MetricConfig
+{
+}

@@ -1,0 +1,11 @@
+/*
+ * Native dialog modes: web view dialog as zero, fast app switch share dialog as one.
+ */
+namespace NativeDialogModes
+{
+    public enum eModes
+    {
+        WEBVIEW_DIALOG_MODE = 0,
+        FAST_APP_SWITCH_SHARE_DIALOG = 1
+    }
+}

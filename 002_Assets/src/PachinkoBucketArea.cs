@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class PachinkoBucketArea : MonoBehaviour
+{
+    public string BucketName;
+    public PachinkoBucket Bucket;
+
+	void Start ()
+    {
+	}
+	
+	void Update ()
+    {
+	}
+}

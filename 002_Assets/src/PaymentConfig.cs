@@ -1,0 +1,6 @@
+/// <summary>
+/// Generic configuration for payment architectures
+/// </summary>
+public class PaymentConfig
+{
+}

@@ -1,0 +1,7 @@
+using System;
+public class PurchaseFailedPayload
+{
+    public string PackageName { get; set; }
+    public DateTime PurchaseTime { get; set; }
+    public string TimeZone { get; set; }
+}

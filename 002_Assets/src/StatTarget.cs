@@ -1,0 +1,8 @@
+/// <summary>
+/// Targets for statistics reporting: All or NoFlurry.
+/// </summary>
+public enum StatTarget
+{
+   All,
+   NoFlurry
+}
