@@ -24,7 +24,7 @@ namespace Engine
 
     public static class ResourceEx
     {
-        public static double SumResource(List<Resource> resources, string name)
+        public static double SumResource(this List<Resource> resources, string name)
         {
             double amount = 0;
 
@@ -39,7 +39,7 @@ namespace Engine
             return amount;
         }
 
-        public static double FuzzySumResource(List<Resource> resources, string partialName)
+        public static double FuzzySumResource(this List<Resource> resources, string partialName)
         {
             double amount = 0;
 

@@ -75,7 +75,7 @@ namespace Engine.Machine
 
 				foreach ( WheelFTUEConfig ftueConfig in GameConfig.Instance.WheelFTUE )
 				{
-					if ( ftueConfig.Type == WheelFTUEType.TimesSpun && ftueConfig.Attempt == nTimesSpun )
+					if ( ftueConfig.Type == WheelFTUEType.Wheel && ftueConfig.Attempt == nTimesSpun )
 					{
 						WheelRewardType	rewardType = (WheelRewardType) Enum.Parse( typeof(WheelRewardType), ftueConfig.Result );
 						wheelReward = WheelRewards.FirstOrDefault( r => r.RewardType == rewardType );
