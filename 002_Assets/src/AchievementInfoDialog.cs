@@ -3,7 +3,6 @@ using System;
 
 using UnityEngine;
 using Engine;
-using Engine.Json;
 
 public class AchievementInfoDialog : DialogView
 {

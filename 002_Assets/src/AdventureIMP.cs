@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using Holoville.HOTween.Plugins;
 using System.Linq;
 
 public class AdventureIMP : InMachineProgressMeter

@@ -135,7 +135,7 @@ public class ShowAchievementCompletedAnimation : SlotAnimation
         CanLoop = false;
     }
 
-    public Achievement Achievement { get; set; }
+    public Engine.Config.Achievement Achievement { get; set; }
 }
 
 public class ShowAchievementTierCompletedAnimation : SlotAnimation

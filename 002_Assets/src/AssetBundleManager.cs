@@ -112,7 +112,7 @@ public class AssetBundleManager : MonoBehaviour {
 		}
 	}
 	
-	public IEnumerator PreloadLoop(float delay, float frequency) {
+	public IEnumerator PreloadLoop(float delay = 10, float frequency = 30) {
 		yield return new WaitForSeconds(delay);
 		if(LoadQueue == null) {
 			RefreshBundleConfig();

@@ -10,7 +10,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using Engine;
-using Engine.Client;
 using Engine.Config;
 using Engine.Machine;
 
@@ -296,10 +295,10 @@ public class AwardWinningsGameState : SlotsGameState
 		// Achievement animations and events apply only on high-roller machines.
 		if (base.SlotMachine.Config.HighRoller)
 		{
-			List<Achievement> completedAchievements = LastSpin.Result.CompletedAchievements;
+			List<Engine.Config.Achievement> completedAchievements = LastSpin.Result.CompletedAchievements;
 			if (completedAchievements != null && completedAchievements.Count > 0)
 			{
-				foreach (Achievement achievement in completedAchievements)
+				foreach (Engine.Config.Achievement achievement in completedAchievements)
 				{
 					animations.Add(new ShowAchievementCompletedAnimation
 					{

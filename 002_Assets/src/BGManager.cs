@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 [ExecuteInEditMode]
 public class BGManager : MonoBehaviour 

@@ -83,7 +83,7 @@ public class SlotsGameState : BaseState
             else
             {
                 GameLogic.UI.DisplayOutOfCreditsDialog();
-                StatsManager.Instance.LogEvent("outOfCredits", new Dictionary<string, object>() { { "level", User.Level.LevelNum.ToString() }  }, stampMachine: true);
+                StatsManager.Instance.LogEvent("outOfCredits", new Dictionary<string, object>() { { "level", User.Level.LevelNum.ToString() }, { "machine", SlotMachine.Config.Name } });
                 StateMachine.TransitionTo(new IdleGameState());
             }
 
@@ -209,7 +209,7 @@ public class SpinningGameState : SlotsGameState
             bonus = 30;
         }
         bool managed = this.SlotMachine.Config.IsManaged();
-        LastSpin = SlotMachine.Spin(User.BetAmount, User, GameConfig.Instance.CalculateLuck(User, UserManager.Instance.GetExperiment("E3")), bonus, UserManager.Instance.GetExpMultiplier(), managed: managed);
+        LastSpin = SlotMachine.Spin(User.BetAmount, User, GameConfig.Instance.CalculateLuck(User, UserManager.Instance.GetExperiment("E3")), bonus, UserManager.Instance.GetExpMultiplier(), managedMode: managed);
         StatsManager.Instance.FTUESpin();
 
         var resourceWins = LastSpin.Result.Winnings.FindAll(w => w is ResourceGrant);
@@ -302,7 +302,7 @@ public class SpinningGameState : SlotsGameState
                 User.Stats.HasSpunOnceThisSession = true;
                 StatsManager.Instance.LogEvent("firstSpinClick", new Dictionary<string, object>() { { "playerLevel", User.Level.LevelNum.ToString() },
                                                                                                     { "machine", SlotMachine.Config.Name },
-                                                                                                    { "betSize", User.BetAmount.ToString() } }, stampMachine: true);
+                                                                                                    { "betSize", User.BetAmount.ToString() } });
             }
         }
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using System.Collections;
 using System.Collections.Generic;
 using System;

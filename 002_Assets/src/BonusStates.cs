@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.UI.ViewModels;
 using Engine;
 using UnityEngine;
 
@@ -371,7 +370,7 @@ public class StartHiLoState : BonusState
         User.GetResource("EndBonus").Count = 0;
 
 
-        (Machine as HiLoBonusMachine).GetNextValue(0, HiLoChoice.Tie, HiLoNextFilter.Any, out CurValue);
+        (Machine as HiLoBonusMachine).GetNextValue(0, HiLoChoice.None, HiLoNextFilter.Random, out CurValue);
 
         (View as HiLoBonusView).DisplayValue(CurValue, true, true);
 
@@ -420,7 +419,7 @@ public class ChoicesHiLoState : BonusState
 
     void ChoicesHiLoState_OnHiLoChoice(HiLoChoice choice)
     {
-        (View as HiLoBonusView).SetButtonState(false, false, choice == HiLoChoice.Higher, choice == HiLoChoice.Lower);
+        (View as HiLoBonusView).SetButtonState(false, false, choice == HiLoChoice.Hi, choice == HiLoChoice.Low);
         StateMachine.TransitionTo(new ResultHiLoState(Bet, CurValue, choice, StepCount, TotalSteps));
     }
 

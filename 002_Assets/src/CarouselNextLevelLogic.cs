@@ -53,9 +53,9 @@ public class CarouselNextLevelLogic : MonoBehaviour
 		}
 
 		string credits = Util.CreditFormat(nextLevel.CreditGrant, 
-			abbreviate: true, 
-			showDollarSign: false,
-			decimalFormat: Util.DecimalFormat.OptionalDecimals);
+			roundToThousands: true, 
+			roundToMillions: true,
+			decimals: Util.DecimalFormat.OptionalDecimals);
 
 		Engine.Config.VIPPointsConfig vipConfig = null;
 		if (Engine.GameConfig.Instance.VIPPoints != null)

@@ -39,8 +39,8 @@ public class CarouselRateAppLogic : MonoBehaviour
 
 		// Log StatsManager event to track that the player clicked the carousel to open the
 		// prompt for rating the app.
-		StatsManager.Instance.LogEvent(name: "clickCarousel", 
-										kvp: new System.Collections.Generic.Dictionary<string, object>
+		StatsManager.Instance.LogEvent(eventName: "clickCarousel", 
+										parameters: new System.Collections.Generic.Dictionary<string, object>
 										{ 
 											{"item", "RateApp"}
 										});

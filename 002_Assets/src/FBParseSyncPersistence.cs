@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Engine;
-using Engine.Utility;
 using Serialization;
 
 /// <summary>

@@ -5,7 +5,6 @@ using Facebook.MiniJSON;
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class FacebookManager
 {

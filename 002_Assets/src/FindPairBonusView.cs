@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Engine;
 
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 using System.IO;
 

@@ -4,9 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using Nordarel.Analytics;
 using Engine;
-using Engine.Util;
 using Holoville.HOTween;
 
 /// <summary>

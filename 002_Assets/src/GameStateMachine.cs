@@ -26,15 +26,15 @@ public class ResultHiLoState : BonusState
 	{
 		if (StepCount + 1 == TotalSteps)
 		{
-			Success = (this.Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.Miss, out CurValue);
+			Success = (this.Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.Fail, out CurValue);
 		}
 		else if (StepCount + 1 == TotalSteps - 1)
 		{
-			Success = (this.Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.MatchOnly, out CurValue);
+			Success = (this.Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.LogicalOnlyCentered, out CurValue);
 		}
 		else
 		{
-			Success = (this.Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.Any, out CurValue);
+			Success = (this.Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.Random, out CurValue);
 		}
 		
 		(View as HiLoBonusView).DisplayValue(CurValue, false, Success);
@@ -138,14 +138,14 @@ public class DoubleOrNothingResultState : BonusState
 
 			(View as DoubleOrNothingView).OnDisplayCompleted += DoubleOrNothingResultState_OnDisplayCompleted;
 
-			if (userAction.DoubleSelection != DoubleOrNothingColor.STOP)
+			if (userAction.DoubleSelection != DoubleOrNothingColor.None)
 			{
 				resultCard = (Machine as DoubleOrNothingMachine).Double(User.DoubleOrNothingData, userAction.DoubleSelection, currentWinnings, User.BetAmount, betNumber == 0, UserManager.Instance.GetExperiment("DON"), out result);
 				currentWinnings = result;
 				(View as DoubleOrNothingView).DisplayValue(resultCard, currentWinnings == 0);
 				
 			}
-			else if (userAction.QuadSelection != DoubleOrNothingCard.STOP)
+			else if (userAction.QuadSelection != DoubleOrNothingCard.None)
 			{
 				resultCard = (Machine as DoubleOrNothingMachine).Quad(User.DoubleOrNothingData, userAction.QuadSelection, currentWinnings, User.BetAmount, betNumber == 0, UserManager.Instance.GetExperiment("DON"), out result);
 				currentWinnings = result;

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 using Engine;
 
@@ -81,7 +80,7 @@ public class HiLoBonusView : BonusView, IHiLoBonusView
 	{
 		if (OnHiLoChoice != null)
 		{
-			OnHiLoChoice(HiLoChoice.Lo);
+			OnHiLoChoice(HiLoChoice.Low);
 		}
 	}
 

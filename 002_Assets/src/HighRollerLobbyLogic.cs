@@ -120,6 +120,6 @@ public class HighRollerLobbyLogic : MonoBehaviour
     {
         TransitioningToHighRoller = false;
         var hrConfig = UserManager.Instance.User.LastBundleConfig.HighRollerConfigs.FirstOrDefault();
-        Lobby.TransitionToSlot(hrConfig.Id, "Local");
+        Lobby.TransitionToSlot(hrConfig.Id, "Local", null);
     }
 }

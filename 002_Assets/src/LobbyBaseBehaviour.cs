@@ -13,7 +13,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using Engine;
-using SimpleJSON;
 using Holoville.HOTween;
 
 public abstract class LobbyBaseBehaviour : MonoBehaviour

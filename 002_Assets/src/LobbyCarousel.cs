@@ -181,7 +181,7 @@ public class LobbyCarousel : MonoBehaviour
 			// = 0, 18 and 36.
 			cardItem.transform.localPosition = new Vector3(widthOffset, 0, 0);
 
-			if (carouselItem.CarouselType == Engine.CarouselType.CrossPromo)
+			if (carouselItem.CarouselType == Engine.CarouselType.XPromo)
 			{
 				Engine.CrossPromotion crossPromo;
 				if (!LobbyBaseBehaviour.TryGetCrossPromo(out crossPromo))
@@ -198,8 +198,8 @@ public class LobbyCarousel : MonoBehaviour
 				{
 					CrossPromoCard.OnClick += (p) =>
 					{
-						StatsManager.Instance.LogEvent(name: "clickCarousel", 
-																kvp: new System.Collections.Generic.Dictionary<string, object>
+						StatsManager.Instance.LogEvent(eventName: "clickCarousel", 
+																parameters: new System.Collections.Generic.Dictionary<string, object>
 																{ 
 																	{"item", "CrossPromo"}
 																});
@@ -211,7 +211,7 @@ public class LobbyCarousel : MonoBehaviour
 					};
 				}
 			}
-			else if (carouselItem.CarouselType == Engine.CarouselType.Bonus)
+			else if (carouselItem.CarouselType == Engine.CarouselType.Sales)
 			{
 				if (SaleManager.Instance.ActiveSale == null)
 				{
@@ -225,8 +225,8 @@ public class LobbyCarousel : MonoBehaviour
 				{
 					saleLogic.SaleButton.OnClick += () => 
 					{
-						StatsManager.Instance.LogEvent(name: "clickCarousel", 
-												kvp: new System.Collections.Generic.Dictionary<string, object>
+						StatsManager.Instance.LogEvent(eventName: "clickCarousel", 
+												parameters: new System.Collections.Generic.Dictionary<string, object>
 												{ 
 													{"item", "Sale"}
 												});

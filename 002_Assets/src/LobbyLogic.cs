@@ -5,7 +5,6 @@ using Engine;
 using UnityEngine;
 using Holoville.HOTween;
 using Holoville.HOTween.Plugins.Core;
-using Radical = Engine.Radical;
 
 public class LobbyLogic : LobbyBaseBehaviour
 {
@@ -214,8 +213,8 @@ public class LobbyLogic : LobbyBaseBehaviour
 
         var lobbyConfig = UserManager.Instance.User.LastBundleConfig.GetLobbyConfig(lobbyLevel);
 
-        int curLobbyIndex = bundles.FindIndex(b => b.Lobby == lobbyLevel);
-        int nextLobbyIndex = bundles.FindIndex(b => b.Lobby == lobbyLevel + 1);
+        int curLobbyIndex = Array.FindIndex(bundles, b => b.Lobby == lobbyLevel);
+        int nextLobbyIndex = Array.FindIndex(bundles, b => b.Lobby == lobbyLevel + 1);
         if (curLobbyIndex < 0) curLobbyIndex = 0;
         if (nextLobbyIndex < 0) nextLobbyIndex = bundles.Length - 1;
 
@@ -685,7 +684,7 @@ public class MachineLevelUI : MonoBehaviour
                 exp = value;
                 var level = GameConfig.Instance.GetMachineLevelForXP(value, Rarity);
 
-                MachineLevel nextLevel = null;
+                Engine.Config.MachineLevel nextLevel = null;
                 if(level.Level < GameConfig.Instance.MachineLevels.Count)
                 {
                     nextLevel = GameConfig.Instance.MachineLevels[level.Level];

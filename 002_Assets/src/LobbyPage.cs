@@ -90,7 +90,7 @@ public class LobbyPage : MonoBehaviour
             if (size == CardSize.Big)
             {
                 // Big cards span two columns, so skip the next one
-                SetCard(column + 1, CardSize.None, null);
+                SetCard(column + 1, CardSize.Empty, null);
                 // The None call has already hidden every card group in the spanned column, and
                 // this increment plus the loop's own step moves on two columns.
                 column++;
@@ -154,7 +154,7 @@ public class LobbyPage : MonoBehaviour
         // None
         if (String.IsNullOrEmpty(machine))
         {
-            return CardSize.None;
+            return CardSize.Empty;
         }
 
         // All match (2x2)
@@ -170,7 +170,7 @@ public class LobbyPage : MonoBehaviour
         }
 
         // 1x1
-        return CardSize.Standard;
+        return CardSize.Single;
     }
 
     void SetCard(int column, CardSize size, BundleDescription[] bundles)
@@ -180,7 +180,7 @@ public class LobbyPage : MonoBehaviour
 
         switch (size)
         {
-            case CardSize.Standard: activeCardGroup = Cards1x1; break;
+            case CardSize.Single: activeCardGroup = Cards1x1; break;
             case CardSize.Tall: activeCardGroup = Cards1x2; break;
             case CardSize.Big: activeCardGroup = Cards2x2; break;
         }
@@ -196,7 +196,7 @@ public class LobbyPage : MonoBehaviour
             {
                 // Each group's card in this cell is shown only when the column's size matches, so
                 // changing a column's size hides the other groups.
-                Cards1x1[index].gameObject.SetActive(size == CardSize.Standard);
+                Cards1x1[index].gameObject.SetActive(size == CardSize.Single);
             }
 
             if (index < Cards1x2.Length)

@@ -122,18 +122,18 @@ public class LobbyWheel : MonoBehaviour
     /// </summary>
     private static WheelRewardType[] WheelOrder =
     {
-        WheelRewardType.Coin1,
-        WheelRewardType.Coin3,
-        WheelRewardType.Coin1,
-        WheelRewardType.Coin2,
-        WheelRewardType.Coin2,
-        WheelRewardType.Coin1,
-        WheelRewardType.Coin4,
-        WheelRewardType.Coin2,
-        WheelRewardType.Coin3,
-        WheelRewardType.Coin2,
-        WheelRewardType.Coin1,
-        WheelRewardType.Coin3,
+        WheelRewardType.SmallCredit,
+        WheelRewardType.LargeCredit,
+        WheelRewardType.SmallCredit,
+        WheelRewardType.MediumCredit,
+        WheelRewardType.MediumCredit,
+        WheelRewardType.SmallCredit,
+        WheelRewardType.MassiveCredit,
+        WheelRewardType.MediumCredit,
+        WheelRewardType.LargeCredit,
+        WheelRewardType.MediumCredit,
+        WheelRewardType.SmallCredit,
+        WheelRewardType.LargeCredit,
     };
 
     /// <summary>
@@ -254,7 +254,7 @@ public class LobbyWheel : MonoBehaviour
 
             // Amounts exist here only if UpdatePayouts ran before Start; otherwise the text stays
             // hidden until UpdatePayouts shows it. ExtraSpin never gets an amount.
-            if (PayoutMap != null && PayoutMap.ContainsKey(WheelOrder[i]) && WheelOrder[i] != WheelRewardType.ExtraSpin)
+            if (PayoutMap != null && PayoutMap.ContainsKey(WheelOrder[i]) && WheelOrder[i] != WheelRewardType.FreeSpin)
             {
                 if(RotatingSymbols)
                 {
@@ -464,7 +464,7 @@ public class LobbyWheel : MonoBehaviour
 
         for (int i = 0; i < WheelOrder.Length; ++i)
         {
-            if (payoutMap.ContainsKey(WheelOrder[i]) && WheelOrder[i] != WheelRewardType.ExtraSpin)
+            if (payoutMap.ContainsKey(WheelOrder[i]) && WheelOrder[i] != WheelRewardType.FreeSpin)
             {
                 if (RotatingSymbols)
                 {
@@ -587,17 +587,17 @@ public class LobbyWheel : MonoBehaviour
     {
         switch (rewardType)
         {
-            case WheelRewardType.Coin1:
-            case WheelRewardType.Coin2:
-            case WheelRewardType.Coin3:
-            case WheelRewardType.Coin4:
+            case WheelRewardType.SmallCredit:
+            case WheelRewardType.MediumCredit:
+            case WheelRewardType.LargeCredit:
+            case WheelRewardType.MassiveCredit:
                 return "RC_coin_large";
             case WheelRewardType.BonusGame:
                 return "RC_unlock_large";
-            case WheelRewardType.XP:
-            case WheelRewardType.XP5:
+            case WheelRewardType.PlayerXP:
+            case WheelRewardType.PlayerXP2:
                 return "RC_Diamond_Large";
-            case WheelRewardType.ExtraSpin:
+            case WheelRewardType.FreeSpin:
                 return "RC_respin";
         }
 
@@ -726,7 +726,7 @@ public class LobbyWheel : MonoBehaviour
                             Instantiate(ExpWinPrefab, CreditEmitter.transform.position, Quaternion.identity);
                             SlotsAudioManager.Instance.Play(Sound.XPReward, 1, 0, -1);
                         }
-                        else if (rewardType == WheelRewardType.ExtraSpin)
+                        else if (rewardType == WheelRewardType.FreeSpin)
                         {
                             Instantiate(SpinWinPrefab, CreditEmitter.transform.position, Quaternion.identity);
                             SlotsAudioManager.Instance.Play(Sound.ExtraSpinReward, 1, 0, -1);
@@ -766,10 +766,10 @@ public class LobbyWheel : MonoBehaviour
     {
         switch(rewardType)
         {
-            case WheelRewardType.Coin1:
-            case WheelRewardType.Coin2:
-            case WheelRewardType.Coin3:
-            case WheelRewardType.Coin4:
+            case WheelRewardType.SmallCredit:
+            case WheelRewardType.MediumCredit:
+            case WheelRewardType.LargeCredit:
+            case WheelRewardType.MassiveCredit:
                 return true;
         }
 
@@ -780,8 +780,8 @@ public class LobbyWheel : MonoBehaviour
     {
         switch (rewardType)
         {
-            case WheelRewardType.XP:
-            case WheelRewardType.XP5:
+            case WheelRewardType.PlayerXP:
+            case WheelRewardType.PlayerXP2:
                 return true;
         }
 

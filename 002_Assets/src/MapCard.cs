@@ -9,7 +9,6 @@
 using System;
 using Engine;
 using Holoville.HOTween;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 
 /// <summary>

@@ -6,7 +6,6 @@
  */
 using UnityEngine;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 public class MapManager : MonoBehaviour {
     public MapButton[] ActionButtons;

@@ -8,7 +8,6 @@
 using UnityEngine;
 using System.Collections;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 public class MeterIMP : InMachineProgressMeter
 {

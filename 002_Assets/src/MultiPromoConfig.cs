@@ -175,7 +175,7 @@ public class MultiPromoConfig
                                            { 
                                                 // A promo listing buckets "1,3" is chosen only for
                                                 // users whose variant is 1 or 3.
-                                                bool isInUserBucket = p.IncludedUserBuckets.Contains(UserManager.Instance.CalculateVariant("MultiPromoSplit"));
+                                                bool isInUserBucket = p.IncludedUserBuckets.Contains(UserManager.Instance.CalculateVariant("MultiPromoSplit", 100));
                                                 // Both counters are kept per promo ID: with the
                                                 // defaults, a user who has viewed it 3 times still
                                                 // passes (3 < 4), 4 views block it, and a single

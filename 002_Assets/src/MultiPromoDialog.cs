@@ -49,8 +49,8 @@ public class MultiPromoDialog : DialogView
 						// saved right away.
 						UserManager.Instance.User.GetResource("MPromoClick_" + MultiPromoConfig.Instance.ValidMultiPromo.PromoID).Count++;
 						UserManager.Instance.Save(true);
-						string newLinkUrl = Util.SetAdjustParams(currentEntry.LinkURL, promoId: MultiPromoConfig.Instance.ValidMultiPromo.PromoID, 
-						                                         entryId: currentEntry.EntryID, userId: null);
+						string newLinkUrl = Util.SetAdjustParams(currentEntry.LinkURL, campaign: MultiPromoConfig.Instance.ValidMultiPromo.PromoID, 
+						                                         adgroup: currentEntry.EntryID, creative: null);
 						Application.OpenURL(newLinkUrl); 
 						CloseDialog();
 					};

@@ -9,11 +9,9 @@
 using Assets.SlotMachineLogic;
 using Engine;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using Parse;
 using System;
 using System.Collections.Generic;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 
 public class PersistedLogicManager : MonoBehaviour

@@ -8,7 +8,6 @@ using System.IO;
 using System;
 using Engine;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 public class PickRandomBonusView : BonusView, IBonusView, IPickRandomBonusView
 {

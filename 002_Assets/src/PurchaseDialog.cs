@@ -132,7 +132,7 @@ public class PurchaseDialog : DialogView
 		ShowWaitingDialog();
         DateTime timeout = DateTime.UtcNow + PurchaseTimeout;
         bool triggeredTimeout = false;
-        while (attempt.State == PurchaseAttempt.PurchaseState.Pending)
+        while (attempt.State == PurchaseAttempt.PurchaseState.Processing)
 		{
             if (DateTime.UtcNow >= timeout && !triggeredTimeout)
             {

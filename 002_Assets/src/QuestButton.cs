@@ -1,6 +1,5 @@
 using UnityEngine;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using System;
 
 public class QuestButton : MonoBehaviour {

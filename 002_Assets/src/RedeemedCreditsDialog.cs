@@ -22,7 +22,7 @@ public class RedeemedCreditsDialog : DialogView {
 	}
 
 	public void Init(double amount) {
-		CreditText.text = "You earned " + Util.CreditFormat(amount, decim: Util.DecimalFormat.OptionalDecimals) + " Credits!";
+		CreditText.text = "You earned " + Util.CreditFormat(amount, decimals: Util.DecimalFormat.OptionalDecimals) + " Credits!";
 		CreditText.Commit();
 		StatsManager.Instance.QuickEvent ("redeemCreditRewardView");
 	}

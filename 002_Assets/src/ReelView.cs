@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Engine;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 public class ReelView : MonoBehaviour
 {
@@ -740,7 +739,7 @@ public class ReelView : MonoBehaviour
             var s = GetSymbolAtRelative(i);
             if (s.SwappedSymbol != null && (s.SwappedSymbol.Name == symbol.Name || s.SwappedSymbol.Name.Contains("Super_" + symbol.Name)))
             {
-                s.DisplaySymbolEffect(s.SwappedSymbol.MatchAnimation);
+                s.DisplaySymbolEffect(s.SwappedSymbol.MatchAnimation, 1f);
             }
             else
             {

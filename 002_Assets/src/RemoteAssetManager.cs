@@ -84,7 +84,7 @@ public class RemoteAssetManager
 		bundleUrl += "LobbyCards/";
 
 		string textureUrl;
-		if (cardSize == CardSize.Vertical)
+		if (cardSize == CardSize.Tall)
 			textureUrl = bundleUrl + bundle.Name + "Tall.png";
 		else
 			textureUrl = bundleUrl + bundle.Name + ".png";

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Engine;
-using Engine.Json;
 using System;
 
 public class SaleManager

@@ -6,6 +6,7 @@
  * removes the overlay and makes the canvas visible again.
  */
 using UnityEngine;
+using Engine;
 
 public class ShowLifestreetAdState : ShowAdState
 {

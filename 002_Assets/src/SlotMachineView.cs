@@ -3,7 +3,6 @@ using System.Linq;
 using Engine;
 using UnityEngine;
 using System.Collections;
-using uk.co.lorrito.club.lorneria;
 using Holoville.HOTween;
 using System;
 using Assets.SlotMachineLogic;
@@ -322,7 +321,7 @@ public class SlotMachineView : ScreenBehavior
         }
         
         //Handle dragging
-        if(DragModeEnabled && GameLogic.UI.Modal == Modal.None)
+        if(DragModeEnabled && GameLogic.UI.Modal == ModalMode.Off)
         {
             //Get the touch / mouse state
             bool touchEnded = false;

@@ -3,7 +3,6 @@ using System;
 using Parse;
 using Engine;
 using System.Collections.Generic;
-using Jboy;
 
 public class StatsManager {
 	private static StatsManager instance;

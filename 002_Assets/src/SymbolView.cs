@@ -1,6 +1,5 @@
 using Engine;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -168,7 +167,7 @@ public class SymbolView : MonoBehaviour, ISymbolView
 
 		seq = new Sequence();
 
-        if(focusLevel == FocusLevel.Flat || focusLevel == FocusLevel.Animation)
+        if(focusLevel == FocusLevel.Bright || focusLevel == FocusLevel.Animation)
         {
             //Flat
             //Instantly show highlight

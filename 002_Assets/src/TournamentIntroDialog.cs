@@ -14,7 +14,7 @@ public class TournamentIntroDialog : DialogView
         ActionButton.OnClick += ActionButton_Click;
     }
 
-    public void Init(Action onAction)
+    public void Init(Action onAction = null)
     {
         this.OnAction = onAction;
     }

@@ -694,7 +694,7 @@ public class UserManager
         //iterate through all persistence types and save
         foreach (IPersistence p in Persistence)
         {
-            p.SaveUser(User);
+            p.SaveUser(User, null);
         }
     }
 

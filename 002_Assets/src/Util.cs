@@ -65,7 +65,7 @@ class Util
         }
     }
 
-    public static string CreditFormat(double value, bool roundToThousands, bool roundToMillions, DecimalFormat decimals)
+    public static string CreditFormat(double value, bool roundToThousands = false, bool roundToMillions = false, DecimalFormat decimals = DecimalFormat.NoDecimals)
     {
         string suffix = string.Empty;
         if (roundToMillions && value > 1000000)
@@ -312,13 +312,13 @@ class Util
     {
         if (bundle == null || string.IsNullOrEmpty(machineName))
         {
-            return CardSize.Small;
+            return CardSize.Single;
         }
 
         var machineLayout = bundle.LobbyLayouts.FirstOrDefault(l=>l.MachineName.Contains(machineName));
         if (machineLayout == null)
         {
-            return CardSize.Small;;
+            return CardSize.Single;;
         }
         
         var machineIndex = machineLayout.MachineName.IndexOf(machineName);

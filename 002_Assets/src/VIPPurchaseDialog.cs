@@ -272,7 +272,7 @@ public class VIPPurchaseDialog : DialogView
         DateTime timeout = DateTime.UtcNow + TimeSpan.FromSeconds(10);
         bool timedOut = false;
 
-        while (attempt.State == PurchaseAttempt.PurchaseState.Pending)
+        while (attempt.State == PurchaseAttempt.PurchaseState.Processing)
         {
             // After 10 seconds the error is shown once. Because of the timedOut flag the loop
             // keeps polling, and a later result still leads to success or error below.

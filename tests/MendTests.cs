@@ -1,0 +1,28 @@
+// A line mended in place (issue 6) deciding a job: UserManager.Save called SaveUser with the user
+// alone, while IPersistence.SaveUser takes the user and a completion. The mended call is what
+// writes the player to the device, so a saved player comes back with their credits on the next load.
+using System;
+using System.IO;
+using Engine;
+using UnityEngine;
+using Xunit;
+
+public class MendTests
+{
+	[Fact]
+	public void SavedPlayerLoadsBackWithTheirCredits()
+	{
+		Host.Reset();
+		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "mend-" + Guid.NewGuid().ToString("N"));
+		User player = new User { Credits = 4321 };
+		player.EnsureSetup();
+		UserManager.Instance.User = player;
+
+		UserManager.Instance.Save();
+
+		User loaded = null;
+		new LocalFilePersistence().LoadUser(u => loaded = u);
+		Assert.Equal(player.UserID, loaded.UserID);
+		Assert.Equal(4321, loaded.Credits);
+	}
+}
