@@ -202,9 +202,11 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly string[] textExtensions = { ".txt", ".bytes", ".json", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
+		static readonly string[] prefabExtension = { ".prefab" };
 
 		// An object served by Host.RegisterResource, else a text or binary file of that name (without its
-		// extension) under Host.ResourcesFolder as a TextAsset; null when there is neither.
+		// extension) under Host.ResourcesFolder as a TextAsset, else a .prefab file of it as a prefab GameObject;
+		// null when there is none.
 		public static Object Load(string path)
 		{
 			Object asset;
@@ -215,16 +217,42 @@ namespace UnityEngine
 			string folder = Host.ResourcesFolder;
 			if (folder == null)
 				return null;
-			string file = FindFile(folder, path);
-			if (file == null)
+			string file = FindFile(folder, path, textExtensions);
+			if (file != null)
+				asset = new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
+			else if ((file = FindFile(folder, path, prefabExtension)) != null)
+				asset = LoadPrefab(Path.GetFileName(path), file);
+			else
 				return null;
-			asset = new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
 			Host.loadedResources[path] = asset;
 			return asset;
 		}
 
-		// The file of that name with a text or binary extension; names match regardless of case, as in Unity.
-		static string FindFile(string folder, string path)
+		// A <name>.prefab text file lists the type names of the prefab's components, one a line.
+		static GameObject LoadPrefab(string name, string file)
+		{
+			GameObject go = Host.CreatePrefab(name);
+			foreach (string line in File.ReadAllLines(file))
+			{
+				if (line.Trim().Length > 0)
+					go.CreateComponent(FindType(line.Trim()));
+			}
+			return go;
+		}
+
+		static Type FindType(string name)
+		{
+			foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type type = assembly.GetType(name);
+				if (type != null)
+					return type;
+			}
+			return null;
+		}
+
+		// The file of that name with one of the extensions; names match regardless of case, as in Unity.
+		static string FindFile(string folder, string path, string[] extensions)
 		{
 			string[] parts = path.Split('/');
 			string dir = folder;
@@ -237,7 +265,7 @@ namespace UnityEngine
 			if (!Directory.Exists(dir))
 				return null;
 			string[] files = Directory.GetFiles(dir);
-			foreach (string extension in textExtensions)
+			foreach (string extension in extensions)
 			{
 				string file = Match(files, parts[parts.Length - 1] + extension);
 				if (file != null)
