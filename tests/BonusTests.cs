@@ -67,6 +67,14 @@ public class BonusTests : IDisposable
 		return go.AddComponent<tk2dUIItem>();
 	}
 
+	// the player picks the first item still on show
+	static void ClickFirstShown(IEnumerable<tk2dUIItem> items)
+	{
+		tk2dUIItem item = items.FirstOrDefault(i => i.gameObject.activeSelf);
+		if (item != null)
+			item.SimulateClick();
+	}
+
 	static tk2dUIItem[] Buttons(string name, int count, Transform parent)
 	{
 		return Enumerable.Range(0, count).Select(i => Button(name + i, parent)).ToArray();
@@ -163,12 +171,7 @@ public class BonusTests : IDisposable
 
 		BonusStateMachine machine = Begin(view, new PickRandomGameState());
 
-		PlayUntilComplete(() =>
-		{
-			tk2dUIItem item = view.Items.FirstOrDefault(i => i.gameObject.activeSelf);
-			if (item != null)
-				item.SimulateClick();
-		});
+		PlayUntilComplete(() => ClickFirstShown(view.Items));
 		Assert.True(machine.TotalWinnings > 0);
 		AssertCredited(machine);
 	}
@@ -184,12 +187,7 @@ public class BonusTests : IDisposable
 
 		BonusStateMachine machine = Begin(view, new FindPairGameState());
 
-		PlayUntilComplete(() =>
-		{
-			tk2dUIItem item = view.Items.FirstOrDefault(i => i.gameObject.activeSelf);
-			if (item != null)
-				item.SimulateClick();
-		});
+		PlayUntilComplete(() => ClickFirstShown(view.Items));
 		Assert.True(machine.TotalWinnings > 0);
 		AssertCredited(machine);
 	}
@@ -324,11 +322,7 @@ public class BonusTests : IDisposable
 		{
 			// only the row being played takes a pick
 			foreach (tk2dUIItem[] row in rows)
-			{
-				tk2dUIItem item = row.FirstOrDefault(i => i.gameObject.activeSelf);
-				if (item != null)
-					item.SimulateClick();
-			}
+				ClickFirstShown(row);
 		});
 		Assert.True(machine.TotalWinnings > 0);
 		// a jackpot won is valued again, a moment later, when it is credited
