@@ -33,7 +33,7 @@ public class UITests : IDisposable
 		return Tests.TestData.Child(name, parent).AddComponent<T>();
 	}
 
-	static UILogic BuildUI()
+	internal static UILogic BuildUI()
 	{
 		GameObject root = new GameObject("UI");
 		root.SetActive(false);

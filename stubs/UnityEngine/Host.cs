@@ -156,24 +156,17 @@ namespace UnityEngine
 			try
 			{
 				Time.Advance(frameTime);
-				ForEachBehaviour(true, delegate(Behaviour b)
-				{
-					if (b.started)
-						return;
-					b.started = true;
-					object result = Call(b, "Start");
-					IEnumerator routine = result as IEnumerator;
-					if (routine != null && b is MonoBehaviour)
-						StartCoroutine((MonoBehaviour)b, routine, null);
-				});
+				StartPending();
 				Time.fixedTime += frameTime;
 				ForEachBehaviour(true, delegate(Behaviour b) { if (b.started) Call(b, "FixedUpdate"); });
 				StepCoroutines(Phase.Fixed);
 				ForEachBehaviour(true, delegate(Behaviour b) { if (b.started) Call(b, "Update"); });
 				RunInvokes();
 				StepCoroutines(Phase.Update);
+				StartPending();
 				ForEachBehaviour(true, delegate(Behaviour b) { if (b.started) Call(b, "LateUpdate"); });
 				StepCoroutines(Phase.EndOfFrame);
+				StartPending();
 			}
 			finally
 			{
@@ -187,6 +180,28 @@ namespace UnityEngine
 				PendingLevel level = pendingLevel;
 				pendingLevel = null;
 				LoadLevelNow(level);
+			}
+		}
+
+		// Calls Start on the enabled behaviours that have not had it, as Unity does before a behaviour's first
+		// Update and, for objects made during the frame, before the frame ends and its destroys take effect.
+		static void StartPending()
+		{
+			bool startedAny = true;
+			while (startedAny)
+			{
+				startedAny = false;
+				ForEachBehaviour(true, delegate(Behaviour b)
+				{
+					if (b.started)
+						return;
+					b.started = true;
+					startedAny = true;
+					object result = Call(b, "Start");
+					IEnumerator routine = result as IEnumerator;
+					if (routine != null && b is MonoBehaviour)
+						StartCoroutine((MonoBehaviour)b, routine, null);
+				});
 			}
 		}
 

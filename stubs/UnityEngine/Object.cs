@@ -105,9 +105,13 @@ namespace UnityEngine
 			return (T)FindObjectOfType(typeof(T));
 		}
 
+		// As Unity, the array's element type is the type asked for.
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return new List<Object>(Host.FindAll(type)).ToArray();
+			List<Object> found = new List<Object>(Host.FindAll(type));
+			Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(result);
+			return result;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object
