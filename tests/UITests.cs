@@ -49,6 +49,7 @@ public class UITests : IDisposable
 		ui.SpinButton = Add<tk2dUIItem>("Spin", hud);
 		ui.BetAddButton = Add<tk2dUIItem>("BetAdd", hud);
 		ui.BetSubtractButton = Add<tk2dUIItem>("BetSubtract", hud);
+		ui.QuestsButton = Add<tk2dUIItem>("Quests", hud);
 		ui.SpinTextObject = Tests.TestData.Child("SpinText", hud);
 		ui.AutoSpinTextObject = Tests.TestData.Child("AutoSpinText", hud);
 		root.SetActive(true);

@@ -35,6 +35,8 @@ public class PersistedLogicManager : MonoBehaviour
         RequestManager = gameObject.AddComponent<ParseRequestManager>();
         UI = (UILogic)GameObject.FindObjectOfType(typeof(UILogic));
         TournamentManger = new TournamentManger();
+        // The user has loaded before this scene: ask the tournament server for its player.
+        TournamentManger.GetPlayer();
     }
 
     public void StartJackpotResetLogic()

@@ -199,6 +199,7 @@ public class UILogic : MonoBehaviour
 			BigWin.OnShakeScreen += BigWin_OnShakeScreen;
 			BigWin.OnMusicPlayed += BigWin_OnMusicPlayed;
 		}
+		UserManager.Instance.QuestComplete += ShowQuestCompleteDialog;
 	}
 
 	void Update()
@@ -217,6 +218,7 @@ public class UILogic : MonoBehaviour
 
 	void OnDestroy()
 	{
+		UserManager.Instance.QuestComplete -= ShowQuestCompleteDialog;
 		CancelReenableSleep();
 		if (creditsTween != null)
 		{
@@ -979,6 +981,18 @@ public class UILogic : MonoBehaviour
 	{
 		string text = string.Format(HighRollerUnlockText, Util.CreditFormat(config.CreditAmount, false, false));
 		return ShowGenericTextDialog(text, null, null, true, true, false);
+	}
+
+	/// <summary>
+	/// The dialog for an achievement whose current quest was just completed; its collect button
+	/// pays the quest's reward, and the credits shown follow.
+	/// </summary>
+	public void ShowQuestCompleteDialog(Achievement achievement)
+	{
+		QuestCompleteDialog dialog = DialogManager.CreateDialog<QuestCompleteDialog>("QuestCompleteDialog");
+		dialog.Init(achievement);
+		dialog.OnReward += () => UpdateCredits(UserManager.Instance.User.Credits, false);
+		DialogManager.Queue(dialog);
 	}
 
 	/// <summary>

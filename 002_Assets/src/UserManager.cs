@@ -414,6 +414,11 @@ public class UserManager
     public void InitAchievements()
     {
         Achievements = new List<Achievement>();
+        // one achievement for each quest set of the Game workbook's Quests sheet (<Set>_1 to <Set>_3)
+        foreach (Quest quest in GameConfig.Instance.Quests.Where(q => q.Name.EndsWith("_1")))
+        {
+            BuildAchievements(quest.Name.Substring(0, quest.Name.Length - 2));
+        }
 
         // Update all achievements... needs to happen on init and when they purchase, but we dont want to do this every frame.
         UpdateAchievements();
@@ -478,6 +483,9 @@ public class UserManager
                     }
                 }
             );
+        Achievement built = Achievements[Achievements.Count - 1];
+        built.OnQuestComplete += achieve_OnQuestComplete;
+        built.OnQuestProgress += achieve_OnQuestProgress;
     }
 
     public void SortAchievements()

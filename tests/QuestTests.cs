@@ -1,0 +1,121 @@
+// Quests as the game joins them: the achievements built from the Game workbook's quest sets when the user
+// loads, the quests dialog opened from the HUD, a daily-bonus collection moving the first quest, the
+// quest-complete dialog paying the reward, and the tournament player asked for once the user has loaded.
+using System;
+using System.Reflection;
+using Engine;
+using UnityEngine;
+using Xunit;
+
+public class QuestTests : IDisposable
+{
+	readonly User user;
+
+	public QuestTests()
+	{
+		user = Tests.TestData.StartGame();
+		// as UserManager.Initialize does once the user has loaded
+		UserManager.Instance.InitAchievements();
+	}
+
+	public void Dispose()
+	{
+		Host.Reset();
+	}
+
+	// Gives each named field of a component a child object holding the field's type, as its prefab or
+	// scene holds it; a sprite comes with its renderer.
+	static void Hold(Component owner, params string[] fields)
+	{
+		foreach (string name in fields)
+		{
+			FieldInfo field = owner.GetType().GetField(name);
+			GameObject child = Tests.TestData.Child(name, owner.transform);
+			object part = field.FieldType == typeof(GameObject) ? child
+				: typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(field.FieldType).Invoke(child, null);
+			if (part is tk2dBaseSprite)
+				child.AddComponent<Renderer>();
+			field.SetValue(owner, part);
+		}
+	}
+
+	static T Prefab<T>(string name) where T : Component
+	{
+		GameObject prefab = Host.CreatePrefab(name);
+		Host.RegisterResource("DialogPrefabs/" + name, prefab);
+		return prefab.AddComponent<T>();
+	}
+
+	[Fact]
+	public void QuestsButtonOpensTheQuestsDialogListingTheShippedQuestSets()
+	{
+		QuestDialog prefab = Prefab<QuestDialog>("QuestDialog");
+		Hold(prefab, "ContentContainer", "CloseButton");
+		prefab.QuestBarPrefab = Host.CreatePrefab("QuestBar").AddComponent<QuestBar>();
+		Hold(prefab.QuestBarPrefab, "Star1", "Star2", "Star3", "Title", "Description", "RewardLabel", "ProgressBarText",
+			"SmallReward", "MediumReward", "LargeReward", "ProgressBar", "ProgressBarBG", "Done", "RightSide");
+		UILogic ui = UITests.BuildUI();
+
+		ui.QuestsButton.SimulateClick();
+
+		QuestDialog dialog = Assert.IsType<QuestDialog>(Assert.Single(ui.DialogManager.GetCurrentDialogs()));
+		QuestBar bar = Assert.Single(dialog.ContentContainer.GetComponentsInChildren<QuestBar>(true));
+		Assert.Equal("Collect your daily bonus", bar.Description.text);
+		Assert.Equal("0/1", bar.ProgressBarText.text);
+	}
+
+	[Fact]
+	public void CollectingTheDailyBonusCompletesTheFirstStarterQuest()
+	{
+		GameObject lobby = new GameObject("DailyBonus");
+		lobby.SetActive(false);
+		DailyBonusLobbyLogic bonus = lobby.AddComponent<DailyBonusLobbyLogic>();
+		Hold(bonus, "CoinEmitter", "CollectButton", "WatchButton", "FlyupTextPrefab", "NextBonusInText", "CollectText", "BonusText");
+		Tests.TestData.Child("Art", bonus.CollectButton.transform).AddComponent<tk2dSlicedSprite>();
+		Tests.TestData.Child("Label", bonus.CollectButton.transform).AddComponent<tk2dTextMesh>();
+		Tests.TestData.Child("Label", bonus.WatchButton.transform).AddComponent<tk2dTextMesh>();
+		Hold(bonus.CoinEmitter, "DooberPrefab");
+		Hold(bonus.FlyupTextPrefab, "Text");
+		lobby.SetActive(true);
+		Host.RunFrames(1);
+
+		bonus.CollectButton.SimulateClick();
+
+		Assert.True(GameConfig.Instance.GetQuest("Starter_1").IsCompleted(user));
+	}
+
+	[Fact]
+	public void ACompletedQuestOpensQuestCompleteDialogWhoseCollectPaysTheReward()
+	{
+		Hold(Prefab<QuestCompleteDialog>("QuestCompleteDialog"), "CollectButton", "Title", "RewardCredits", "RewardExp",
+			"ProgText", "DescriptionText", "ProgBar", "star1", "star2", "star3", "rewardBG1", "rewardBG2");
+		UILogic ui = UITests.BuildUI();
+		double credits = user.Credits;
+
+		// as the daily bonus's collect button does
+		UserManager.Instance.SetQuestResource("Daily_Bonus_Collected", 1, true);
+		QuestCompleteDialog dialog = Assert.IsType<QuestCompleteDialog>(Assert.Single(ui.DialogManager.GetCurrentDialogs()));
+		Assert.True(Host.RunUntil(() => dialog.CollectButton.gameObject.activeSelf, 200));
+		dialog.CollectButton.SimulateClick();
+
+		Assert.Equal(credits + 1000, user.Credits);
+		Assert.True(Host.RunUntil(() => ui.CreditsValue == user.Credits, 100));
+		Assert.Equal("Starter_2", UserManager.Instance.Achievements[0].CurrentQuest(user).Name);
+		Assert.Empty(ui.DialogManager.GetCurrentDialogs());
+	}
+
+	[Fact]
+	public void PersistedElementsAskTheTournamentServerForThePlayerOnceTheUserHasLoaded()
+	{
+		int errors;
+		Host.Reset();
+		Assert.Equal("PersistedElements", PreLobbyBoot.Run(900, out errors));
+
+		TournamentManger tournaments = new GameObject("PersistedLogic").AddComponent<PersistedLogicManager>().TournamentManger;
+
+		Assert.True(tournaments.InializingUser);
+		// the Parse stand-in refuses the request: no player, so the tournament panel stays on "connecting"
+		Assert.True(Host.RunUntil(() => !tournaments.InializingUser, 300));
+		Assert.False(tournaments.Ready);
+	}
+}
