@@ -50,7 +50,7 @@ public class QuestTests : IDisposable
 	public void QuestsButtonOpensTheQuestsDialogListingTheShippedQuestSets()
 	{
 		QuestDialog prefab = Prefab<QuestDialog>("QuestDialog");
-		Hold(prefab, "ContentContainer", "CloseButton");
+		Hold(prefab, "ContentContainer", "ScrollContainer", "CloseButton");
 		prefab.QuestBarPrefab = Host.CreatePrefab("QuestBar").AddComponent<QuestBar>();
 		Hold(prefab.QuestBarPrefab, "Star1", "Star2", "Star3", "Title", "Description", "RewardLabel", "ProgressBarText",
 			"SmallReward", "MediumReward", "LargeReward", "ProgressBar", "ProgressBarBG", "Done", "RightSide");
@@ -62,6 +62,12 @@ public class QuestTests : IDisposable
 		QuestBar bar = Assert.Single(dialog.ContentContainer.GetComponentsInChildren<QuestBar>(true));
 		Assert.Equal("Collect your daily bonus", bar.Description.text);
 		Assert.Equal("0/1", bar.ProgressBarText.text);
+
+		Host.RunFrames(1);
+		dialog.CloseButton.SimulateClick();
+		Host.RunFrames(1);
+		Assert.Empty(ui.DialogManager.GetCurrentDialogs());
+		Assert.False(ui.ModalBG.activeSelf);
 	}
 
 	[Fact]

@@ -300,6 +300,12 @@ public class UILogic : MonoBehaviour
 		}
 		QuestDialog quests = DialogManager.CreateDialog<QuestDialog>("QuestDialog");
 		quests.Init();
+		// QuestDialog.Close only hides its list and raises OnClose: the dialog is closed here.
+		quests.OnClose += () =>
+		{
+			DialogManager.OnCloseDialog(quests);
+			Destroy(quests.gameObject);
+		};
 		DialogManager.Queue(quests);
 	}
 
