@@ -136,6 +136,13 @@ namespace UnityEngine
 				if ((object)go.transformRef.parentTransform == null)
 					DestroyNow(go);
 			}
+			// Objects that an OnDisable or OnDestroy made meanwhile go too, without calls.
+			foreach (GameObject go in objects)
+			{
+				go.destroyed = true;
+				foreach (Component c in go.components)
+					c.destroyed = true;
+			}
 			objects.Clear();
 			coroutines.Clear();
 			invocations.Clear();

@@ -228,14 +228,23 @@ namespace UnityEngine
 			return asset;
 		}
 
-		// A <name>.prefab text file lists the type names of the prefab's components, one a line.
+		// A <name>.prefab text file lists the type names of the prefab's components, one a line; a line
+		// "field: value" under a component sets that serialized field of it, the value written in JSON.
 		static GameObject LoadPrefab(string name, string file)
 		{
 			GameObject go = Host.CreatePrefab(name);
+			Component component = null;
 			foreach (string line in File.ReadAllLines(file))
 			{
-				if (line.Trim().Length > 0)
-					go.CreateComponent(FindType(line.Trim()));
+				int colon = line.IndexOf(':');
+				if (colon > 0)
+				{
+					System.Reflection.FieldInfo field = component.GetType().GetField(line.Substring(0, colon).Trim());
+					field.SetValue(component, System.Text.Json.JsonSerializer.Deserialize(line.Substring(colon + 1), field.FieldType,
+						new System.Text.Json.JsonSerializerOptions { IncludeFields = true }));
+				}
+				else if (line.Trim().Length > 0)
+					component = go.CreateComponent(FindType(line.Trim()));
 			}
 			return go;
 		}
