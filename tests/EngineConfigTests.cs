@@ -42,9 +42,9 @@ namespace Tests
 		{
 			BundleConfig bundles = new BundleConfig(TestData.Open("Bundles"));
 
-			Assert.Equal(3, bundles.Bundles.Count);
-			Assert.Equal(2, bundles.GetBundles(1).Count);
-			Assert.Equal(3, bundles.GetBundles(5).Count);
+			Assert.Equal(4, bundles.Bundles.Count);
+			Assert.Equal(3, bundles.GetBundles(1).Count);
+			Assert.Equal(4, bundles.GetBundles(5).Count);
 			Assert.Equal(3, bundles.GetBundle("Classic2", 0).Level);
 			Assert.Null(bundles.GetBundle("Classic2", 1));
 			Assert.Equal("LobbyBG", bundles.GetLobbyConfig(1).Filename);

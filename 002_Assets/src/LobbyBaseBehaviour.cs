@@ -176,7 +176,7 @@ public abstract class LobbyBaseBehaviour : MonoBehaviour
 
 	void OnDestroy()
 	{
-
+		AssetBundleManager.Instance.OnLoadError -= OnAssetBundleLoadError;
 	}
 
 	void OnApplicationQuit()

@@ -125,6 +125,9 @@ public class SaleDialog : DialogView
     {
         var sale = SaleManager.Instance.ActiveSale;
 
+        // A failed purchase closes the store dialog, so a later offer makes it again.
+        if (PurchaseDialog == null)
+            Initialize(ExternalOnPurchaseComplete);
         PurchaseDialog.Setup(sale.Key, true);
 
         var uiLogic = (UILogic) FindObjectOfType(typeof (UILogic));
