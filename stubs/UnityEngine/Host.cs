@@ -127,13 +127,15 @@ namespace UnityEngine
 			return done();
 		}
 
-		// Destroys every object and clears coroutines, invokes, resources served, time and the loaded level.
+		// Destroys every object, also those that an OnDestroy makes, and clears coroutines, invokes, resources served,
+		// time and the loaded level.
 		public static void Reset()
 		{
 			inFrame = false;
-			foreach (GameObject go in new List<GameObject>(objects))
+			Predicate<GameObject> root = delegate(GameObject go) { return (object)go.transformRef.parentTransform == null && !go.destroyed; };
+			for (List<GameObject> roots = objects.FindAll(root); roots.Count > 0; roots = objects.FindAll(root))
 			{
-				if ((object)go.transformRef.parentTransform == null)
+				foreach (GameObject go in roots)
 					DestroyNow(go);
 			}
 			objects.Clear();
