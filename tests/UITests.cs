@@ -28,7 +28,7 @@ public class UITests : IDisposable
 	}
 
 
-	static T Add<T>(string name, Transform parent) where T : Component
+	internal static T Add<T>(string name, Transform parent) where T : Component
 	{
 		return Tests.TestData.Child(name, parent).AddComponent<T>();
 	}
