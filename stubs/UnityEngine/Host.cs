@@ -127,15 +127,13 @@ namespace UnityEngine
 			return done();
 		}
 
-		// Destroys every object, also those that an OnDestroy makes, and clears coroutines, invokes, resources served,
-		// time and the loaded level.
+		// Destroys every object and clears coroutines, invokes, resources served, time and the loaded level.
 		public static void Reset()
 		{
 			inFrame = false;
-			Predicate<GameObject> root = delegate(GameObject go) { return (object)go.transformRef.parentTransform == null && !go.destroyed; };
-			for (List<GameObject> roots = objects.FindAll(root); roots.Count > 0; roots = objects.FindAll(root))
+			foreach (GameObject go in new List<GameObject>(objects))
 			{
-				foreach (GameObject go in roots)
+				if ((object)go.transformRef.parentTransform == null)
 					DestroyNow(go);
 			}
 			// Objects that an OnDisable or OnDestroy made meanwhile go too, without calls.
