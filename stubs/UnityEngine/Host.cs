@@ -397,6 +397,7 @@ namespace UnityEngine
 							Deactivate(c as Behaviour);
 					}
 				}
+				// every OnDestroy runs before any part goes, so each still finds its siblings
 				foreach (GameObject g in all)
 				{
 					foreach (Component c in g.components.ToArray())
@@ -404,6 +405,12 @@ namespace UnityEngine
 						Behaviour b = c as Behaviour;
 						if (inScene && (object)b != null && b.awoken && !b.destroyed)
 							Call(b, "OnDestroy");
+					}
+				}
+				foreach (GameObject g in all)
+				{
+					foreach (Component c in g.components.ToArray())
+					{
 						c.destroyed = true;
 						Forget(c);
 					}
