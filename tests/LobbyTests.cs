@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static Tests.TestData;
@@ -25,35 +24,6 @@ public class LobbyTests : IDisposable
 	{
 		Host.Reset();
 		Host.PersistentDataPath = saves;
-	}
-
-	// As Unity loads a prefab or scene object: each object its inspector fields refer to is a child of it
-	// (count of them for an array), wired in turn down to depth levels.
-	static T Wire<T>(T c, int count = 3, int depth = 2) where T : Component
-	{
-		foreach (FieldInfo f in c.GetType().GetFields())
-		{
-			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-			if (depth == 0 || f.GetValue(c) != null || !(t == typeof(GameObject) || t.IsSubclassOf(typeof(Component))))
-				continue;
-			Array items = Array.CreateInstance(t, f.FieldType.IsArray ? count : 1);
-			for (int i = 0; i < items.Length; i++)
-			{
-				GameObject go = Child(f.Name, c.transform);
-				Component added = t == typeof(GameObject) ? null : go.GetComponent(t)
-					?? (Component)typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(t).Invoke(go, null);
-				items.SetValue(added == null ? go : Wire(added, count, depth - 1), i);
-			}
-			f.SetValue(c, f.FieldType.IsArray ? items : items.GetValue(0));
-		}
-		return c;
-	}
-
-	static T Dialog<T>(string name, int count = 3) where T : DialogView
-	{
-		T dialog = Wire(Host.CreatePrefab(name).AddComponent<T>(), count);
-		Host.RegisterResource("DialogPrefabs/" + name, dialog.gameObject);
-		return dialog;
 	}
 
 	// PreLobby boots a new player; PersistedElements holds the UI and the persisted logic, kept across levels.

@@ -2,10 +2,10 @@
 // loads, the quests dialog opened from the HUD, a daily-bonus collection moving the first quest, the
 // quest-complete dialog paying the reward, and the tournament player asked for once the user has loaded.
 using System;
-using System.Reflection;
 using Engine;
 using UnityEngine;
 using Xunit;
+using static Tests.TestData;
 
 public class QuestTests : IDisposable
 {
@@ -13,7 +13,7 @@ public class QuestTests : IDisposable
 
 	public QuestTests()
 	{
-		user = Tests.TestData.StartGame();
+		user = StartGame();
 		// as UserManager.Initialize does once the user has loaded
 		UserManager.Instance.InitAchievements();
 	}
@@ -23,37 +23,10 @@ public class QuestTests : IDisposable
 		Host.Reset();
 	}
 
-	// Gives each named field of a component a child object holding the field's type, as its prefab or
-	// scene holds it; a sprite comes with its renderer.
-	static void Hold(Component owner, params string[] fields)
-	{
-		foreach (string name in fields)
-		{
-			FieldInfo field = owner.GetType().GetField(name);
-			GameObject child = Tests.TestData.Child(name, owner.transform);
-			object part = field.FieldType == typeof(GameObject) ? child
-				: typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(field.FieldType).Invoke(child, null);
-			if (part is tk2dBaseSprite)
-				child.AddComponent<Renderer>();
-			field.SetValue(owner, part);
-		}
-	}
-
-	static T Prefab<T>(string name) where T : Component
-	{
-		GameObject prefab = Host.CreatePrefab(name);
-		Host.RegisterResource("DialogPrefabs/" + name, prefab);
-		return prefab.AddComponent<T>();
-	}
-
 	[Fact]
 	public void QuestsButtonOpensTheQuestsDialogListingTheShippedQuestSets()
 	{
-		QuestDialog prefab = Prefab<QuestDialog>("QuestDialog");
-		Hold(prefab, "ContentContainer", "ScrollContainer", "CloseButton");
-		prefab.QuestBarPrefab = Host.CreatePrefab("QuestBar").AddComponent<QuestBar>();
-		Hold(prefab.QuestBarPrefab, "Star1", "Star2", "Star3", "Title", "Description", "RewardLabel", "ProgressBarText",
-			"SmallReward", "MediumReward", "LargeReward", "ProgressBar", "ProgressBarBG", "Done", "RightSide");
+		Dialog<QuestDialog>("QuestDialog").QuestBarPrefab = Wire(Host.CreatePrefab("QuestBar").AddComponent<QuestBar>());
 		UILogic ui = UITests.BuildUI();
 
 		ui.QuestsButton.SimulateClick();
@@ -75,13 +48,10 @@ public class QuestTests : IDisposable
 	{
 		GameObject lobby = new GameObject("DailyBonus");
 		lobby.SetActive(false);
-		DailyBonusLobbyLogic bonus = lobby.AddComponent<DailyBonusLobbyLogic>();
-		Hold(bonus, "CoinEmitter", "CollectButton", "WatchButton", "FlyupTextPrefab", "NextBonusInText", "CollectText", "BonusText");
-		Tests.TestData.Child("Art", bonus.CollectButton.transform).AddComponent<tk2dSlicedSprite>();
-		Tests.TestData.Child("Label", bonus.CollectButton.transform).AddComponent<tk2dTextMesh>();
-		Tests.TestData.Child("Label", bonus.WatchButton.transform).AddComponent<tk2dTextMesh>();
-		Hold(bonus.CoinEmitter, "DooberPrefab");
-		Hold(bonus.FlyupTextPrefab, "Text");
+		DailyBonusLobbyLogic bonus = Wire(lobby.AddComponent<DailyBonusLobbyLogic>());
+		Child("Art", bonus.CollectButton.transform).AddComponent<tk2dSlicedSprite>();
+		Child("Label", bonus.CollectButton.transform).AddComponent<tk2dTextMesh>();
+		Child("Label", bonus.WatchButton.transform).AddComponent<tk2dTextMesh>();
 		lobby.SetActive(true);
 		Host.RunFrames(1);
 
@@ -93,8 +63,7 @@ public class QuestTests : IDisposable
 	[Fact]
 	public void ACompletedQuestOpensQuestCompleteDialogWhoseCollectPaysTheReward()
 	{
-		Hold(Prefab<QuestCompleteDialog>("QuestCompleteDialog"), "CollectButton", "Title", "RewardCredits", "RewardExp",
-			"ProgText", "DescriptionText", "ProgBar", "star1", "star2", "star3", "rewardBG1", "rewardBG2");
+		Dialog<QuestCompleteDialog>("QuestCompleteDialog");
 		UILogic ui = UITests.BuildUI();
 		double credits = user.Credits;
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Engine;
 using UnityEngine;
@@ -57,6 +58,38 @@ namespace Tests
 			using (Stream stream = Open("Game"))
 				GameConfig.Instance.LoadConfig(stream);
 			return GameConfig.Instance;
+		}
+
+		/// <summary>As Unity loads a prefab or scene object: each object its inspector fields refer to is a child of it
+		/// (count of them for an array; a sprite comes with its renderer), wired in turn down to depth levels.</summary>
+		public static T Wire<T>(T c, int count = 3, int depth = 2) where T : Component
+		{
+			foreach (FieldInfo f in c.GetType().GetFields())
+			{
+				Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+				if (depth == 0 || f.GetValue(c) != null || !(t == typeof(GameObject) || t.IsSubclassOf(typeof(Component))))
+					continue;
+				Array items = Array.CreateInstance(t, f.FieldType.IsArray ? count : 1);
+				for (int i = 0; i < items.Length; i++)
+				{
+					GameObject go = Child(f.Name, c.transform);
+					Component added = t == typeof(GameObject) ? null : go.GetComponent(t)
+						?? (Component)typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(t).Invoke(go, null);
+					if (added is tk2dBaseSprite)
+						go.AddComponent<Renderer>();
+					items.SetValue(added == null ? go : Wire(added, count, depth - 1), i);
+				}
+				f.SetValue(c, f.FieldType.IsArray ? items : items.GetValue(0));
+			}
+			return c;
+		}
+
+		/// <summary>A dialog prefab, wired, served where the dialog manager loads it.</summary>
+		public static T Dialog<T>(string name, int count = 3) where T : DialogView
+		{
+			T dialog = Wire(Host.CreatePrefab(name).AddComponent<T>(), count);
+			Host.RegisterResource("DialogPrefabs/" + name, dialog.gameObject);
+			return dialog;
 		}
 	}
 }
