@@ -70,42 +70,6 @@ public class SlotTests : IDisposable
 		return reel;
 	}
 
-	// the machine's help, which a new player sees first
-	static void RegisterHelpDialog()
-	{
-		GameObject prefab = Host.CreatePrefab("LoadingPanel");
-		HelpDialog help = prefab.AddComponent<HelpDialog>();
-		help.Content = Tests.TestData.Child("Content", prefab.transform);
-		help.Scroll = Add<tk2dUIScrollableArea>("Scroll", prefab.transform);
-		help.PlayButton = Add<tk2dUIItem>("Play", prefab.transform);
-		help.LoadingPanelEntryPrefab = Add<LoadingPanelEntry>("Entry", prefab.transform);
-		help.LoadingPanelEntryPrefab.Sprite = Add<tk2dClippedSprite>("Sprite", help.LoadingPanelEntryPrefab.transform);
-		help.LoadingPanelEntryPrefab.Text = Add<tk2dTextMesh>("Text", help.LoadingPanelEntryPrefab.transform);
-		Host.RegisterResource("DialogPrefabs/LoadingPanel", prefab);
-	}
-
-	static void RegisterLevelUpDialog()
-	{
-		GameObject prefab = Host.CreatePrefab("LevelUpV2Dialog");
-		LevelUpV2Dialog dialog = prefab.AddComponent<LevelUpV2Dialog>();
-		Transform t = prefab.transform;
-		dialog.OKButton = Add<tk2dUIItem>("OK", t);
-		dialog.GotoMachineButton = Add<tk2dUIItem>("GotoMachine", t);
-		dialog.CloseButton = Add<tk2dUIItem>("Close", t);
-		dialog.FlairTL = Add<tk2dSprite>("FlairTL", t);
-		dialog.FlairTR = Add<tk2dSprite>("FlairTR", t);
-		dialog.FlairBL = Add<tk2dSprite>("FlairBL", t);
-		dialog.FlairBR = Add<tk2dSprite>("FlairBR", t);
-		dialog.LevelImage = Add<tk2dSprite>("LevelImage", t);
-		dialog.LevelText = Add<tk2dTextMesh>("Level", t);
-		dialog.RewardObject = Tests.TestData.Child("Reward", t);
-		dialog.RewardImage = Add<tk2dSprite>("RewardImage", dialog.RewardObject.transform);
-		dialog.RewardTitle = Add<tk2dTextMesh>("RewardTitle", dialog.RewardObject.transform);
-		dialog.RewardText = Add<tk2dTextMesh>("RewardText", dialog.RewardObject.transform);
-		dialog.RewardTextMiddle = Add<tk2dTextMesh>("RewardTextMiddle", dialog.RewardObject.transform);
-		Host.RegisterResource("DialogPrefabs/LevelUpV2Dialog", prefab);
-	}
-
 	// The Slot scene as the lobby's LoadSlot leaves it, with the machine prefab that SlotLoader loads; runs frames
 	// until the machine is built.
 	static GameLogic EnterClassic()
@@ -153,7 +117,7 @@ public class SlotTests : IDisposable
 		game.Bonus = bonus;
 		game.Screens = new ScreenBehavior[] { main, freeSpins, bonus, null };
 		Host.RegisterResource("ClassicMachine", prefab);
-		RegisterHelpDialog();
+		Tests.TestData.Dialog<HelpDialog>("LoadingPanel");	// the machine's help, which a new player sees first
 
 		GameObject loaderObject = new GameObject("SlotLoader");
 		loaderObject.SetActive(false);
@@ -203,7 +167,7 @@ public class SlotTests : IDisposable
 	public void ALevelUpShowsItsReward()
 	{
 		UILogic ui = UITests.BuildUI();
-		RegisterLevelUpDialog();
+		Tests.TestData.Dialog<LevelUpV2Dialog>("LevelUpV2Dialog");
 
 		foreach (Level level in GameConfig.Instance.Levels)
 			Assert.NotEmpty(ui.ShowLevelUpDialog(level, true, 500).RewardTextMiddle.text);
