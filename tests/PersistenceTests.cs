@@ -25,4 +25,27 @@ public class PersistenceTests
 		Assert.Equal(789, loaded.Exp);
 		Assert.Equal(42, loaded.GetResource("VIPPoints").Count);
 	}
+
+	[Fact]
+	public void TheSaveWrittenLastLoadsEvenWhenBothFilesCarryTheSameWriteTime()
+	{
+		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "persistence-tests-" + Guid.NewGuid().ToString("N"));
+		LocalFilePersistence persistence = new LocalFilePersistence();
+		User user = new User { Credits = 123456 };
+		persistence.SaveUser(user, null);
+		user.Credits = 777;
+		persistence.SaveUser(user, null);
+		User loaded = null;
+
+		persistence.LoadUser(u => loaded = u);
+		Assert.Equal(777, loaded.Credits);
+
+		DateTime sameTime = DateTime.UtcNow;
+		foreach (string file in LocalFilePersistence.DATA_FILES.GetRange(0, 2))
+		{
+			File.SetLastWriteTimeUtc(Path.Combine(Host.PersistentDataPath, file), sameTime);
+		}
+		persistence.LoadUser(u => loaded = u);
+		Assert.Equal(777, loaded.Credits);
+	}
 }

@@ -45,9 +45,19 @@ namespace Serialization
 			return JsonConvert.DeserializeObject<T>(json, Settings);
 		}
 
+		/// <summary>Names the files written, the last first, so that reads need not trust the file system's write times.</summary>
+		const string WriteOrderFile = "UnitySerializer.order";
+
 		public static void SerializeToFile(object item, string fileName)
 		{
 			File.WriteAllText(FullPath(fileName), JSONSerialize(item, false));
+			File.WriteAllLines(FullPath(WriteOrderFile), WriteOrder().Where(f => f != fileName).Prepend(fileName));
+		}
+
+		static List<string> WriteOrder()
+		{
+			string path = FullPath(WriteOrderFile);
+			return File.Exists(path) ? File.ReadAllLines(path).ToList() : new List<string>();
 		}
 
 		/// <summary>Reads one file; a file that does not exist gives default(T).</summary>
@@ -62,13 +72,16 @@ namespace Serialization
 		}
 
 		/// <summary>
-		/// Reads the first of the files that loads, trying the most recently written first (the callers
-		/// write the same object to the files in turn), and gives default(T) when none loads.
+		/// Reads the first of the files that loads, trying the one written last first (the callers write the
+		/// same object to the files in turn; files this stand-in did not write follow, newest first), and
+		/// gives default(T) when none loads.
 		/// </summary>
 		public static T DeserializeFromFiles<T>(IEnumerable<string> fileNames)
 		{
+			List<string> order = WriteOrder();
 			var existing = fileNames.Where(f => File.Exists(FullPath(f)))
-				.OrderByDescending(f => File.GetLastWriteTimeUtc(FullPath(f)))
+				.OrderBy(f => order.Contains(f) ? order.IndexOf(f) : order.Count)
+				.ThenByDescending(f => File.GetLastWriteTimeUtc(FullPath(f)))
 				.ToList();
 			foreach (string fileName in existing)
 			{
