@@ -74,7 +74,7 @@ namespace Engine
             ActiveBuffs.RemoveAll(b => b is MultiplierBuff && (b as MultiplierBuff).TargetMachine == machineName && (b as MultiplierBuff).TargetMachineType == "FreeSpin");
 
             // Build New...
-            var rand = new Random();
+            var rand = Rand;
             var randValue = rand.Next(100);
 
             var multiplierBuff = new MultiplierBuff()
@@ -438,7 +438,7 @@ namespace Engine
                                 }
                                 else
                                 {
-                                    offsetY += offset;
+                                    offsetY += visBuff.Size + offset;
                                 }
                             }
                         }
@@ -576,7 +576,7 @@ namespace Engine
                             }
                             else
                             {
-                                offsetY += offset;
+                                offsetY += visBuff.Size + offset;
                             }
                         }
                     }
