@@ -111,11 +111,11 @@ namespace Engine
             {
                 if (userChoice == HiLoChoice.Low)
                 {
-                    nextValue = PickFrom(hiCards);
+                    nextValue = hiCards.Count > 0 ? PickFrom(hiCards) : currentValue;
                 }
                 else //userChoice == HiLoChoice.Hi
                 {
-                    nextValue = PickFrom(lowCards);
+                    nextValue = lowCards.Count > 0 ? PickFrom(lowCards) : currentValue;
                 }
             }
             else if (filter == HiLoNextFilter.LogicalOrRandom || filter == HiLoNextFilter.LogicalOnlyCentered)
