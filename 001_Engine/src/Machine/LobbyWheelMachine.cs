@@ -27,7 +27,7 @@ namespace Engine.Machine
 
 			WheelPayouts = payouts;
 			WheelRewards = rewards;
-			Bundles = bundles;
+			Bundles = bundles ?? new List<BundleDescription>();
 			Rand = new Random();
 
 			foreach (WheelReward wr in WheelRewards)
@@ -61,6 +61,8 @@ namespace Engine.Machine
 		public LobbyWheelResult Spin()
 		{
 			if ( !CanSpin() ) { return null; }
+
+			if ( GetPayoutMap() == null ) { return null; }
 
 			WheelReward	wheelReward = null;
 
@@ -161,7 +163,7 @@ namespace Engine.Machine
 						{
 							rarity = 1;
 						}
-						targetBundle = bundlesPossible.FirstOrDefault( b => b.Lobby == rarity );
+						targetBundle = bundlesPossible.FirstOrDefault( b => b.Lobby == rarity ) ?? bundlesPossible[0];
 					}
 					else if ( targetBundle != null )
 					{
@@ -170,6 +172,8 @@ namespace Engine.Machine
 
 					result.AwardedBundle = targetBundle;
 					result.PossibleBundles = bundlesPossible.ToArray();
+
+					if ( targetBundle == null ) { return result; }
 
 					// If we already have this machine, give credits based on its lobby instead
 					if ( GameConfig.GetMachineXP( targetBundle, User ) == 0 )
