@@ -33,6 +33,11 @@ namespace			Engine
 			}
 		}
 
+		private static Stream OpenTempForConfig( string tempFilePath )
+		{
+			return new FileStream( tempFilePath, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose );
+		}
+
 		public static MachineConfig LoadBonusConfigBasedOnName( string path )
 		{
 			MachineConfig config = null;
@@ -51,31 +56,35 @@ namespace			Engine
 
 				if ( machineType == "PickRandom" )
 				{
-					config = new PickRandomConfig( File.Open( tempFilePath, FileMode.Open, FileAccess.Read ) );
+					config = new PickRandomConfig( OpenTempForConfig( tempFilePath ) );
 				}
 				else if ( machineType == "DealNoDeal" )
 				{
-					config = new DealNoDealConfig( File.Open( tempFilePath, FileMode.Open, FileAccess.Read ) );
+					config = new DealNoDealConfig( OpenTempForConfig( tempFilePath ) );
 				}
 				else if ( machineType == "FindPair" )
 				{
-					config = new FindPairConfig( File.Open( tempFilePath, FileMode.Open, FileAccess.Read ) );
+					config = new FindPairConfig( OpenTempForConfig( tempFilePath ) );
 				}
 				else if ( machineType == "HiLo" )
 				{
-					config = new HiLoConfig( File.Open( tempFilePath, FileMode.Open, FileAccess.Read ) );
+					config = new HiLoConfig( OpenTempForConfig( tempFilePath ) );
 				}
 				else if ( machineType == "Wheel" )
 				{
-					config = new WheelConfig( File.Open( tempFilePath, FileMode.Open, FileAccess.Read ) );
+					config = new WheelConfig( OpenTempForConfig( tempFilePath ) );
 				}
 				else if ( machineType == "Pachinko" )
 				{
-					config = new PachinkoConfig( File.Open( tempFilePath, FileMode.Open, FileAccess.Read ) );
+					config = new PachinkoConfig( OpenTempForConfig( tempFilePath ) );
 				}
 				else if ( machineType == "Pyramid" )
 				{
-					config = new PyramidProgressiveConfig( File.Open( tempFilePath, FileMode.Open, FileAccess.Read ) );
+					config = new PyramidProgressiveConfig( OpenTempForConfig( tempFilePath ) );
+				}
+
+				if ( config == null ) {
+					File.Delete( tempFilePath );
 				}
 				
 			}
