@@ -29,7 +29,7 @@ namespace Engine
 
 		public void AddResult( ResultType type, List< int > pos, float multiple,  string extraData = null)
 		{
-			if (Results [type].Count > MAX_OF_A_TYPE) {
+			if (Results [type].Count >= MAX_OF_A_TYPE) {
 				return;
 			}
 			// build the position string
@@ -89,7 +89,7 @@ namespace Engine
 			}
 			else
 			{
-				return GetResult(ResultType.LossWin, Rand);
+				return type == ResultType.LossWin ? null : GetResult(ResultType.LossWin, Rand);
 			}         
 		}
 
