@@ -339,7 +339,7 @@ namespace Engine
 					if (baseConfig == null) {
 						throw new Exception ("No SuperSymbol base config found for size: " + size);
 					}
-					mechanicWeights = new WeightedMachineLayout();
+					WeightedMachineLayout mechanicWeights = new WeightedMachineLayout();
 					for (int i = 0; i < ReelCount; i++) {
 						mechanicWeights.Add (new WeightedReelLayout ());
 					}
@@ -372,7 +372,7 @@ namespace Engine
 					if (baseConfig == null) {
 						throw new Exception ("No SuperSymbol base config found for size: " + size);
 					}
-					mechanicWeights = new WeightedMachineLayout();
+					WeightedMachineLayout mechanicWeights = new WeightedMachineLayout();
 					for (int i = 0; i < ReelCount; i++) {
 						mechanicWeights.Add (new WeightedReelLayout ());
 					}
@@ -662,7 +662,7 @@ namespace Engine
 		public override void CheckForSpecialConfigEntry(IExcelDataReader excelReader) {
 			if (excelReader.GetString (0) == "SymbolBG") {
 				int idx = 1;
-				while (!string.IsNullOrEmpty (excelReader.GetString (idx))) {
+				while (idx < excelReader.FieldCount && !string.IsNullOrEmpty (excelReader.GetString (idx))) {
 					symbolBG.Add (excelReader.GetString (idx));
 					idx++;
 				}
