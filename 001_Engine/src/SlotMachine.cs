@@ -97,13 +97,14 @@ namespace Engine
             {
                 bool hasNonCreditBands = this.Config.BetResource != "Credits";
                 result = resultsCollection.GetResult(GetManagedResultType(user, ignoreManagedBands, hasNonCreditBands), Rand);
-                managedPositions = result.GetReelPositions();
+                if (result != null)
+                    managedPositions = result.GetReelPositions();
             }
 
             foreach (WeightedReelLayout reel in config.Layout)
             {
                 int position = 0;
-                if (managedMode)
+                if (managedPositions != null)
                 {
                     position = managedPositions[positions.Count];
                 }
@@ -314,7 +315,7 @@ namespace Engine
                     stickyBuff = null;
                 }
 
-                return Spin(bet, user, luckFactor, retryCount-1, expMultiplier, verbose);
+                return Spin(bet, user, luckFactor, retryCount-1, expMultiplier, verbose, managedMode, ignoreManagedBands, simulationMode);
             }
             else
             {
@@ -969,9 +970,13 @@ namespace Engine
                     {
                         return -1;
                     }
-                    else
+                    else if (b.Payout.RewardType == "Credits")
                     {
                         return 1;
+                    }
+                    else
+                    {
+                        return string.CompareOrdinal(a.Payout.RewardType, b.Payout.RewardType);
                     }
                 }
             });
