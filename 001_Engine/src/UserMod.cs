@@ -11,14 +11,14 @@ namespace Engine
     public class UserMod
     {
 
-        private List<Resource> _absolutes;
+        private List<Resource> _absolutes = new List<Resource>();
 
         public List<Resource> Absolutes
         {
             get { return _absolutes; }
             set { _absolutes = value; }
         }
-        private List<Resource> _deltas;
+        private List<Resource> _deltas = new List<Resource>();
 
         public List<Resource> Deltas
         {
