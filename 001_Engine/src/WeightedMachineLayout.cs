@@ -8,9 +8,9 @@ namespace Engine
         {
         }
 
-        public int GetTotalStops(double luckFactor)
+        public long GetTotalStops(double luckFactor)
         {
-            int total = 1;
+            long total = 1;
             foreach (var reelLayout in this)
             {
                 total *= reelLayout.GetTotalStops(luckFactor);
