@@ -182,6 +182,8 @@ namespace Engine
             {
                 earlyDeath = true;
                 bool tmp;
+                if (stepType == StepType.Death)
+                    return FindPositionWithinRange(curPos, availablePositions, StepType.Standard, out tmp);
                 return FindPositionWithinRange(curPos, availablePositions, StepType.Death, out tmp);
             }
 
