@@ -42,6 +42,13 @@ public class AdmobStatusListener : AdStatusListener
 		{
 
 			AdMobConfig data = PlatformConstants.GetConfig<AdMobConfig>();
+			if(Ad != null)
+			{
+				Ad.AdLoaded -= Ad_AdLoaded;
+				Ad.AdFailedToLoad -= Ad_AdFailedToLoad;
+				Ad.AdClosed -= Ad_AdClosed;
+				Ad.Destroy();
+			}
 			Ad = new InterstitialAd(data.PlacementId);
 
 			// Create an empty ad request.
