@@ -139,6 +139,10 @@ public class AssetBundleManager : MonoBehaviour {
 
 		bool cached = Caching.IsVersionCached(url, version);
 
+		if(CurrentDownloads.ContainsKey(bundle)) {
+			yield break;
+		}
+
 		WWW download = WWW.LoadFromCacheOrDownload(url, version);
 		CurrentDownloads.Add(bundle, download);
 
@@ -180,6 +184,7 @@ public class AssetBundleManager : MonoBehaviour {
 					download = WWW.LoadFromCacheOrDownload(url, version);
 				}
 			}
+			CurrentDownloads[bundle] = download;
 			yield return download;
 			Debug.Log("[HTTP FAIL] RETRYING COMPLETED " + url);
 			if(download.error != null) {
@@ -191,6 +196,7 @@ public class AssetBundleManager : MonoBehaviour {
 					crc = Convert.ToUInt32(parts[5].Replace(".", string.Empty),16); // CRC format is in hex without the leading 0x
 					download.Dispose();
 					download = WWW.LoadFromCacheOrDownload(url, version, crc);
+					CurrentDownloads[bundle] = download;
 					yield return download;
 				} else {
 					Debug.LogError("[HTTP FAIL] RETRY HIT ERROR " + url + download.error);
@@ -215,6 +221,7 @@ public class AssetBundleManager : MonoBehaviour {
 			download = null;
 			data.Unload(false);
 		} else {
+			download.Dispose();
 			if(OnLoadError != null) {
 				OnLoadError();
 			}
