@@ -80,7 +80,11 @@ namespace Assets.SlotMachineLogic
             {
                 if (this.Current == null)
                 {
+                    HOTween.Kill(this.LastToaster.transform);
                     UnityEngine.Object.Destroy(this.LastToaster.gameObject);
+                    this.LastToaster = null;
+                    this.PopNext();
+                    return;
                 }
                 else
                 {
