@@ -579,7 +579,14 @@ public class BGManager : MonoBehaviour
 		
 		set{ 
 			musicVol = value;
-			BonusMusic.volume = value;
+			if (BonusMusic != null)
+			{
+				BonusMusic.volume = value;
+			}
+			if (ProgressiveMusic != null)
+			{
+				ProgressiveMusic.volume = value;
+			}
 			FreeSpinMusic.volume = value;
 			SlotMusic.volume = value;
 		}
@@ -594,6 +601,7 @@ public class BGManager : MonoBehaviour
 		}
 
 		HOTween.Kill(this);
+		StopCoroutine("UnduckBGAudio");
 		HOTween.To(this, time, new TweenParms().
 		           		Prop("MusicVolume", target).
 						OnComplete(
@@ -624,7 +632,7 @@ public class BGManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(time);
 				
-		this.duckTween = HOTween.To(this, 1, "MusicVolume", 1);
+		this.duckTween = HOTween.To(this, 1, "MusicVolume", UserManager.Instance.User.MuteMusic ? 0f : 1f);
 	}
 
 	void OnDestroy()
