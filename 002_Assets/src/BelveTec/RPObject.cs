@@ -123,7 +123,7 @@ namespace BelveTec
             Debug.Log(request.ResponseBody);
 
             Dictionary<string, object> responseDict = Json.Deserialize(request.ResponseBody) as Dictionary<string, object>;
-            if (responseDict.ContainsKey("objectId"))
+            if (responseDict != null && responseDict.ContainsKey("objectId"))
             {
                 data["objectId"] = responseDict["objectId"];
             }
@@ -155,7 +155,7 @@ namespace BelveTec
             Debug.Log(request.ResponseBody);
 
             Dictionary<string, object> responseDict = Json.Deserialize(request.ResponseBody) as Dictionary<string, object>;
-            List<object> results = responseDict.ContainsKey("results") ? responseDict["results"] as List<object> : new List<object>();
+            List<object> results = responseDict != null && responseDict.ContainsKey("results") ? responseDict["results"] as List<object> : new List<object>();
             RPObject firstResult = results.Count > 0 ? new RPObject(className, results[0] as Dictionary<string, object>) : null;
 
             if (onComplete != null)
