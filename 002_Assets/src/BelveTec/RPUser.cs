@@ -67,6 +67,7 @@ namespace BelveTec
                 {
                     UnityEngine.Debug.LogError("Error processing response for user: " + ex.ToString());
                     UnityEngine.Debug.LogError("Response was: " + request.ResponseBody);
+                    break;
                 }
             }
             while(user == null);
