@@ -79,9 +79,10 @@ public class BelveTecPersistence : IPersistence
 		// We use the request object to determine if login was successful, then we can grab relevant data
 		// from the request and pass it to the onComplete action
 		UnityRunner.Instance.StartCoroutine(RPUser.LoginViaFacebook(FB.UserId, FB.AccessToken, FB.AccessTokenExpiresAt, (req, parseUser) => {
-			if(!string.IsNullOrEmpty(req.Error))
+			if(!string.IsNullOrEmpty(req.Error) || parseUser == null)
 			{
 				Debug.LogError("BelveTec Login task failed: " + req.Error);
+				UserManager.Instance.AddDelayedAction(() => onComplete(null));
 				return;
 			}
 
