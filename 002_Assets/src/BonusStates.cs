@@ -169,19 +169,20 @@ public class WheelGameState : BonusState
         (StateMachine as BonusStateMachine).TotalWinnings = 0;
 
         var wheelBonus = Machine as WheelBonusMachine;
-        var queue = wheelBonus.GetResults(GetAnteOrBet(wheelBonus.Config));
+        var bet = GetAnteOrBet(wheelBonus.Config);
+        var queue = wheelBonus.GetResults(bet);
         var positions = wheelBonus.GetPositions();
 
-        (View as WheelBonusView).InitSteps(queue, positions);
+        (View as WheelBonusView).InitSteps(queue, positions, bet);
 
         double totalWinnings = 0;
 
         var resourceQueue = new List<Resource>();
         foreach (var step in queue)
         {
-            totalWinnings += (step.Winning * UserManager.Instance.User.BetAmount);
+            totalWinnings += (step.Winning * bet);
 
-            resourceQueue.Add(new Resource() { Name = "Credits", Count = step.Winning * UserManager.Instance.User.BetAmount});
+            resourceQueue.Add(new Resource() { Name = "Credits", Count = step.Winning * bet});
         }
 
         (StateMachine as BonusStateMachine).TotalWinnings = totalWinnings;

@@ -24,6 +24,7 @@ public class WheelBonusView : BonusView, IBonusView, IView
 
     Queue<WheelResult> Results;
     List<WheelPosition> Positions;
+    double Bet;
 
     public event System.Action OnComplete;
 
@@ -60,17 +61,18 @@ public class WheelBonusView : BonusView, IBonusView, IView
         Spinner.OnSpinComplete += SpinComplete;
     }
 
-    public void InitSteps(Queue<WheelResult> results, List<WheelPosition> positions)
+    public void InitSteps(Queue<WheelResult> results, List<WheelPosition> positions, double bet)
     {
         Results = results;
         Positions = positions;
+        Bet = bet;
 
         done = false;
 
         int i = 0;
         foreach (WheelBonusStep step in Steps)
         {
-            step.Init(positions[i].Reward * UserManager.Instance.User.BetAmount);
+            step.Init(positions[i].Reward * Bet);
 
             i++;
         }
@@ -110,7 +112,7 @@ public class WheelBonusView : BonusView, IBonusView, IView
     {
         WheelResult result = Results.Dequeue();
 
-        double winning = result.Winning * UserManager.Instance.User.BetAmount;
+        double winning = result.Winning * Bet;
         if (Results.Count == 0)
         {
             winning = 0;
