@@ -78,7 +78,7 @@ public class CarouselNextLevelLogic : MonoBehaviour
 			// sprite with that exact name.
 			WithMachine.Sprite.SetSprite(bundle.Name);
 			WithMachine.CreditText.text = credits;
-			if (vipConfig != null)
+			if (vipConfig != null && WithMachine.VIPText != null)
 			{
 				WithMachine.VIPText.text = vipConfig.Points.ToString();
 			}
@@ -87,7 +87,7 @@ public class CarouselNextLevelLogic : MonoBehaviour
 		{
 			NoMachine.Root.SetActive(true);
 			NoMachine.CreditText.text = credits;
-			if (vipConfig != null)
+			if (vipConfig != null && NoMachine.VIPText != null)
 			{
 				NoMachine.VIPText.text = vipConfig.Points.ToString();
 			}
