@@ -72,16 +72,22 @@ public class FBFriendCell : MonoBehaviour
 		
 		PendingProfilePictures.Add(url);
 		
+		try
+		{
         using (WWW www = new WWW(url))
         {
             yield return www;
 
             if (callback != null)
             {
-                callback(www.texture);
+                callback(string.IsNullOrEmpty(www.error) ? www.texture : null);
             }
         }
 		
-		PendingProfilePictures.Remove(url);
+		}
+		finally
+		{
+			PendingProfilePictures.Remove(url);
+		}
     } 
 }

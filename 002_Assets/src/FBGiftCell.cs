@@ -93,7 +93,7 @@ public class FBGiftCell : MonoBehaviour {
 		using (WWW www = new WWW(url)) {
 			yield return www;
 			if (callback != null) {
-				callback(www.texture);
+				callback(string.IsNullOrEmpty(www.error) ? www.texture : null);
 			}
 		}
 	}
