@@ -84,7 +84,7 @@ public class FBGiftInbox : DialogView {
 				cell.transform.localPosition = new Vector3(0, i * -CellSpaceY);
 
 				FBUser friend = friends.FirstOrDefault((f) => {
-					return f.Id == requests[i].From.Id;
+					return requests[i].From != null && f.Id == requests[i].From.Id;
 				});
 
 				cell.Populate(requests[i], friend, OnRequestAccept, OnRequestDelete);
@@ -106,7 +106,7 @@ public class FBGiftInbox : DialogView {
 	}
 
 	void OnRequestAccept(FBGiftCell cell) {
-		if (GiftConfig != null) {
+		if (GiftConfig != null && cell.Request.From != null) {
 			var toArr = new [] {cell.Request.From.Id};
 			FacebookManager.Instance.SendGift(GiftConfig.ObjectId, GiftConfig.Message, toArr, GiftConfig.Title, GiftConfig.Data);
 		}
