@@ -22,11 +22,13 @@ public class FBParseSyncPersistence : ParsePersistence
     {
         if (user == null || FacebookUser == null)
         {
+            if (onComplete != null) { onComplete(); }
             return;
         }
 
         if (user.Exp < FacebookUser.Exp)
         {
+            if (onComplete != null) { onComplete(); }
             return;
         }
 
@@ -40,8 +42,15 @@ public class FBParseSyncPersistence : ParsePersistence
 
         ParseUser["json"] = fbJson;
         ParseUser.SaveAsync().ContinueWith(t => {
+            if (t.IsFaulted || t.IsCanceled)
+            {
+                UnityEngine.Debug.LogError("Failed to save user EXP to Parse: " + t.Exception);
+            }
+            else
+            {
+                UnityEngine.Debug.Log("Saved user EXP to Parse");
+            }
             if (onComplete != null) { onComplete(); }
-            UnityEngine.Debug.Log("Saved user EXP to Parse");
         });
     }
 
