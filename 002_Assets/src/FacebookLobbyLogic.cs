@@ -232,7 +232,7 @@ public class FacebookLobbyLogic : MonoBehaviour
             tries++;
         }
 
-        if (tries >= 20)
+        if (waiting || parse.ParseUser == null)
         {
             StatsManager.Instance.LogEvent("ParseLoadUserTimeout", new Dictionary<string, object>());
             ShowGenericDialog(string.Empty, "There was an error synchronizing your progress. Please check your connection or try again later.");
@@ -285,8 +285,11 @@ public class FacebookLobbyLogic : MonoBehaviour
         {
             rewardCredits = fbConfig.CreditGrantOnSignup;
         }
-        localUser.Resources.Add("FBLoginBonus", new Resource { Name = "FBLoginBonus", Count = 1 });
-        localUser.Credits += rewardCredits;
+        if (!localUser.Resources.ContainsKey("FBLoginBonus"))
+        {
+            localUser.Resources.Add("FBLoginBonus", new Resource { Name = "FBLoginBonus", Count = 1 });
+            localUser.Credits += rewardCredits;
+        }
         localUser.IsFBUser = true;
         UserManager.Instance.Save(true);
         
