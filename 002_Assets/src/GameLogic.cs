@@ -903,6 +903,9 @@ public class GameLogic: MonoBehaviour {
 
 	public IEnumerator SolidColorTransition(ScreenBehavior screen, Color color, float inTime, float waitTime, float outTime, float completionWaitTime, bool hideUI = false) {
         FadeAlpha = 0f;
+        if(Fade != null) {
+            Destroy(Fade);
+        }
         Fade = new Texture2D(1,1);
         Fade.SetPixel(0,0,color);
         Fade.Apply();
@@ -934,6 +937,7 @@ public class GameLogic: MonoBehaviour {
             yield return new WaitForFixedUpdate();
         }
         FadeAlpha = 0f;
+        Destroy(Fade);
         Fade = null;
         yield return new WaitForSeconds(completionWaitTime);
 
