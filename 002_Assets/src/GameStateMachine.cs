@@ -536,6 +536,7 @@ public class PlayingGameState : GameState
 
 	public override void ExitState()
 	{
+		Game.OnDirectSlotJump -= Game_OnDirectSlotJump;
 		Game.UI.UIAdjustmentsAllowed = false;
 		base.ExitState();
 	}
