@@ -109,6 +109,7 @@ public class GenericButton : MonoBehaviour
         tk2dTextMesh textMesh = Content.GetComponent<tk2dTextMesh>();
         textMesh.text = ButtonText;
         textMesh.scale = new Vector3(ButtonTextScale, ButtonTextScale, ButtonTextScale);
+        textMesh.Commit();
 
         tk2dSlicedSprite background = Background.GetComponent<tk2dSlicedSprite>();
         background.SetSprite(BackgroundId);
