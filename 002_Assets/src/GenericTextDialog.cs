@@ -88,5 +88,6 @@ public class GenericTextDialog : DialogView {
 
 		OnClose = null;
 		ClickAction = null;
+		ClickClose = null;
 	}
 }
