@@ -60,7 +60,9 @@ public class LevelUI : MonoBehaviour {
                        .Prop("Exp", new Holoville.HOTween.Plugins.Core.PlugDouble(newExp))
                        .OnComplete(delegate() {
                 Exp = newExp;
-                animating--;
+                if (animating > 0) {
+                    animating--;
+                }
                 if (animating == 0) {
                     FinalizeExp();
 
