@@ -193,14 +193,15 @@ public class LobbyCard : DownloadableLobbyCard
 
 	private IEnumerator DelayedDestroy()
 	{
+		GameObject instance = SelectVFXInstance;
 		yield return new WaitForSeconds(1);
 		// The instance may have been destroyed during the wait, so it is checked again before
 		// Destroy.
-		if (SelectVFXInstance == null)
+		if (instance == null)
 		{
 			yield break;
 		}
-		Destroy(SelectVFXInstance);
+		Destroy(instance);
 	}
 
 	private void OnDown()
