@@ -65,6 +65,8 @@ public class LobbyLoader
             LobbyBG = prefabRequest.asset as GameObject;
             Asset.Unload (false);
         }
+
+        Request.Dispose ();
     }
 
     public string GetAssetUrl ()
