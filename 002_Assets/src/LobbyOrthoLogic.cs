@@ -386,6 +386,10 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
         var result = WheelMachine.Spin();
         if (result == null)
         {
+            if (WheelInstance.CreditView != null)
+            {
+                WheelInstance.CreditView.ResumeUpdates();
+            }
             return;
         }
 
