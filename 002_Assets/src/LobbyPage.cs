@@ -33,6 +33,9 @@ public class LobbyPage : MonoBehaviour
 
     int NextShineCardIndex { get; set; }
 
+    // Cards whose OnClick is already passed on to OnCardClick.
+    HashSet<LobbyCard> ClickWiredCards = new HashSet<LobbyCard>();
+
     void Start()
     {
         // A random start, so pages don't shine the same cell in step.
@@ -60,6 +63,7 @@ public class LobbyPage : MonoBehaviour
     {
         Config = layoutConfig;
         TryBuildCards();
+        Array.Clear(EnabledCards, 0, EnabledCards.Length);
 
         for (int column = 0; column < LobbyLayoutConfig.CellsOnX; column++)
         {
@@ -221,13 +225,16 @@ public class LobbyPage : MonoBehaviour
                 activeCardGroup[index].Populate(desc);
                 // The lambda captures index, which is declared inside the loop body, so each
                 // handler passes on its own card.
-                activeCardGroup[index].OnClick += (b) => 
+                if (ClickWiredCards.Add(activeCardGroup[index]))
                 {
-                    if (OnCardClick != null)
+                    activeCardGroup[index].OnClick += (b) => 
                     {
-                        OnCardClick(activeCardGroup[index]);
-                    }
-                };
+                        if (OnCardClick != null)
+                        {
+                            OnCardClick(activeCardGroup[index]);
+                        }
+                    };
+                }
 
                 // Only cards that were populated are recorded for shining.
                 EnabledCards[column + row * LobbyLayoutConfig.CellsOnX] = activeCardGroup[index];
