@@ -176,7 +176,7 @@ public class LocalFilePersistence : IPersistence
         string failType = string.Empty;
         try
         {
-            string source = GetSaveFile(user);
+            string source = DATA_FILES[(user.SaveCycle + 2) % 3];
             
             User deserializedUser = UnitySerializer.DeserializeFromFile<User>(source);
             if ( deserializedUser != null)
