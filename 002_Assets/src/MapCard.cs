@@ -83,7 +83,7 @@ public class MapCard : DownloadableLobbyCard
                 }
             
                 PlayButtonSprite.SetSprite("ui_button_chrome_gray");
-                LockedTextObject.SetActive(true);
+                if(LockedTextObject != null) LockedTextObject.SetActive(true);
                 PlayTextObject.SetActive(false);
                 LockedLevel.gameObject.SetActive(true);
                 
