@@ -24,7 +24,7 @@ public class MoreGamesButtonArtCycle : MonoBehaviour
         // Needs at least three entries in Sprites, because the callbacks index 0 to 2.
         Sprites[0].gameObject.SetActive(true);
         
-        cycle = new Sequence(new SequenceParms());
+        cycle = new Sequence(new SequenceParms().Loops(-1));
 
         cycle.InsertCallback(3f, () => { Sprites[1].gameObject.SetActive(true); Sprites[0].gameObject.SetActive(false); });
         cycle.InsertCallback(4f, () => { Sprites[2].gameObject.SetActive(true); Sprites[1].gameObject.SetActive(false); });
