@@ -200,9 +200,9 @@ public class MultiPromoConfig
         // event again, and a partly filled cache does nothing.
         if(LoadedImages.Count == 0)
         {
+            UnityEngine.MonoBehaviour mono = UnityRunner.Instance;
             for(int i = 0; i < ValidMultiPromo.Entries.Count && i < ValidMultiPromo.Entries.Count && i < 8; i ++)
             {
-                UnityEngine.MonoBehaviour mono = new UnityEngine.MonoBehaviour();
                 mono.StartCoroutine(PreloadEntryImage(ValidMultiPromo.Entries[i].ImageURL));
             }
         }
