@@ -60,7 +60,7 @@ class NameGenerator
             LoadNames();
         }
         
-        int gen = UnityEngine.Random.Range(0, FirstNames.Count - 1);
+        int gen = UnityEngine.Random.Range(0, FirstNames.Count);
 
         return FirstNames[gen];
     }
@@ -72,7 +72,7 @@ class NameGenerator
             LoadNames();
         }
 
-        int gen = UnityEngine.Random.Range(0, LastNames.Count - 1);
+        int gen = UnityEngine.Random.Range(0, LastNames.Count);
 
         return LastNames[gen];
     }
