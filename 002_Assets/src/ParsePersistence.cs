@@ -42,6 +42,10 @@ public class ParsePersistence : IPersistence
         ParseUser[JsonKey] = json;
         
         ParseUser.SaveAsync().ContinueWith(t => {
+            if (t.IsFaulted || t.IsCanceled)
+            {
+                UnityEngine.Debug.LogError("Parse Save Async task failed or was cancelled");
+            }
             UserManager.Instance.AddDelayedAction(() => {
                 if (onComplete != null) { onComplete(); }
             });
@@ -75,10 +79,12 @@ public class ParsePersistence : IPersistence
                         UnityEngine.Debug.LogError(ex.StackTrace);
                     }
                 }
+                UserManager.Instance.AddDelayedAction(() => onComplete(null));
             }
             else if (u.IsCanceled)
             {
                 UnityEngine.Debug.Log("Parse Login Aysnc task was cancelled");
+                UserManager.Instance.AddDelayedAction(() => onComplete(null));
             }
             else
             {
