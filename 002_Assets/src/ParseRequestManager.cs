@@ -143,7 +143,7 @@ public sealed class ParseRequestManager : MonoBehaviour
                     IEnumerator<System.Exception> enumerator = task.Exception.InnerExceptions.GetEnumerator();
                     while (enumerator.MoveNext())
                     {
-                        ParseException exception = (ParseException)enumerator.Current;
+                        System.Exception exception = enumerator.Current;
                         if (exception != null)
                         {
                             Debug.LogError(string.Format("{0} task failed - {1}", descriptor, exception.Message));
