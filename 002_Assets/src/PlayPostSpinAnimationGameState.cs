@@ -128,7 +128,8 @@ public class PlayPostSpinAnimationGameState : SlotsGameState
         }
 
         // The first entry is the one showing. Only the later mandatory ones are shown again.
-        Animations.RemoveAt(0);
+        if (Animations.Count > 0)
+            Animations.RemoveAt(0);
 
         foreach (SlotAnimation a in Animations)
         {
@@ -215,13 +216,14 @@ public class PlayPostSpinAnimationGameState : SlotsGameState
 
         bool fireFlush = false; 
 
-        SlotAnimation anim = Animations[0];
+        SlotAnimation anim = Animations.Count > 0 ? Animations[0] : null;
         // Win-line animations make the finalize state treat the spin as user-started. It then
         // stops animations with that flag and spins again.
         if (anim is WinningLineAnimation || anim is AllWinningLinesAnimations)
             fireFlush = true;
 
-        Animations.RemoveAt(0);
+        if (Animations.Count > 0)
+            Animations.RemoveAt(0);
 
         foreach (SlotAnimation a in Animations)
         {
