@@ -31,6 +31,7 @@ public class QuestButton : MonoBehaviour {
 		else
 			Doinker.SetSprite("boinker_progress_side");
 
+		HOTween.Kill(Doinker.transform);
 		Doinker.transform.localPosition = new Vector3(78.50485f, -2.028732f, 0);
 		HOTween.To(Doinker.transform, .5f, new TweenParms().Prop("localPosition", new Vector3(113.2014f, -2.028732f, 0)).
 			Loops(8, LoopType.Yoyo).
