@@ -48,9 +48,6 @@ public class QuestCompleteDialog : DialogView {
 
 		SlotsAudioManager.Instance.Play(Resources.Load("Audio/CreditsRollUp") as AudioClip);
 
-		if (OnReward != null)
-			OnReward.Invoke();
-
 		// this may change the current quest
 		double credGranted = cur.Collect(UserManager.Instance.User);
 		StatsManager.Instance.AppendHeartbeatStatsData("Inflow", "achievements", credGranted);
