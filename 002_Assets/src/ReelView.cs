@@ -757,13 +757,13 @@ public class ReelView : MonoBehaviour
             var swap = Swaps.Find(s => s.Source == reelIndex);
             if (swap == null)
             {
-                return;
+                continue;
             }
             int target = swap.Target;
             var symbolView = symbolViews.Find(s => s.CurrentReelIndex == target);
             if (symbolView == null)
             {
-                return;
+                continue;
             }
 
             symbolView.AnticipationAnimate();
@@ -806,6 +806,11 @@ public class ReelView : MonoBehaviour
             var symbol = stickySymbolViews.Find(s => s.CurrentStickyPos == buff.Y);
             if (symbol == null || symbol.Symbol != buff.StuckSymbol)
             {
+                if (symbol != null)
+                {
+                    SymbolViewPool.Instance.ReleaseSymbolView(symbol);
+                    stickySymbolViews.Remove(symbol);
+                }
                 var overlappingView = GetSymbolAtRelative(buff.Y);
                 SymbolView symbolView = SymbolViewPool.Instance.GetSymbolView(SymbolPrefab.GetComponent<SymbolView>());
                 symbolView.ArtSet = ArtSet;
@@ -888,6 +893,11 @@ public class ReelView : MonoBehaviour
             }
             else if (endOfSpin)
             {
+                if (existing != null)
+                {
+                    stickySymbolViews.Remove(existing);
+                    GameObject.Destroy(existing.gameObject);
+                }
                 var overlappingView = GetSymbolAtRelative(buff.Y);
                 SymbolView symbolView = SymbolViewPool.Instance.GetSymbolView(SymbolPrefab.GetComponent<SymbolView>());
                 symbolView.ArtSet = ArtSet;
