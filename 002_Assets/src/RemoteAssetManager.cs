@@ -94,7 +94,7 @@ public class RemoteAssetManager
 
 	private void ProcessQueue()
 	{
-		while(OutgoingQueue.Count > 0 && InFlight.Count <= ConcurrentRequests)
+		while(OutgoingQueue.Count > 0 && InFlight.Count < ConcurrentRequests)
 		{
 			int lastIndex = OutgoingQueue.Count - 1;
 			RemoteAsset asset = OutgoingQueue[lastIndex];
