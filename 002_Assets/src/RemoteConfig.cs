@@ -109,7 +109,7 @@ public class RemoteConfig
 				{
 					continue;
 				}
-				string salt = osExperiment.Name;
+				string salt = experimentObject["Name"] as string;
 				if(experimentObject.ContainsKey("Salt"))
 				{
 					salt = experimentObject["Salt"] as string;
