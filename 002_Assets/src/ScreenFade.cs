@@ -49,7 +49,7 @@ public class ScreenFade : MonoBehaviour
 		}
 		// Each frame moves the colour a fraction of the remaining way toward toColor, so it
 		// approaches it rather than reaching it at a set time.
-		this.fadeTexture.color = Color.Lerp(this.fadeTexture.color, this.toColor, Time.deltaTime * (this.startTimeSeconds + this.durationSeconds));
+		this.fadeTexture.color = Color.Lerp(this.fadeTexture.color, this.toColor, Time.deltaTime / this.durationSeconds);
 	}
 
 	private void BeginFade()
