@@ -14,6 +14,7 @@ public class ScrollPrompt : MonoBehaviour
     void Start ()
     {
         startPos = this.transform.localPosition;
+        if (Area != null) Area.OnPageLanded += Area_OnPageLanded;
         if(pageNumber == 0)
         {
             Activate();
@@ -22,6 +23,11 @@ public class ScrollPrompt : MonoBehaviour
         {
             Deactivate();
         }
+    }
+
+    void OnDestroy ()
+    {
+        if (Area != null) Area.OnPageLanded -= Area_OnPageLanded;
     }
 
     void Area_OnPageLanded (int page)

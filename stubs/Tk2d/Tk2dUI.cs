@@ -113,8 +113,18 @@ public class tk2dUIScrollableArea : MonoBehaviour
 	public float Value
 	{
 		get { return value; }
-		set { this.value = Math.Min(1f, Math.Max(0f, value)); }
+		set
+		{
+			this.value = Math.Min(1f, Math.Max(0f, value));
+			if (OnPageLanded != null && pageSize > 0f)
+			{
+				OnPageLanded((int)Math.Round(this.value * Math.Max(0f, contentLength - pageSize) / pageSize));
+			}
+		}
 	}
+
+	/// <summary>Raised with the index of the page that a set Value lands on.</summary>
+	public event Action<int> OnPageLanded;
 
 	public void SetScrollPercentWithoutEvent(float percent)
 	{
