@@ -61,7 +61,12 @@ public class SlotLoader : MonoBehaviour {
 
         // Any LoadType other than exactly "Local" takes the download path.
         if (target.LoadType == "Local") {
-            StartCoroutine(End(Resources.Load(target.MachineName + "Machine") as GameObject));
+            var prefab = Resources.Load(target.MachineName + "Machine") as GameObject;
+            if (prefab != null) {
+                StartCoroutine(End(prefab));
+            } else {
+                Application.LoadLevel("LobbyLoader");
+            }
         } else {
             StartCoroutine(Download(target));
         }
