@@ -236,7 +236,7 @@ public class SlotMachineView : ScreenBehavior
             reel.VisibleSymbols = Config.VisibleSymbolsPerReel;
             reel.SymbolBG = Config.SymbolBG;
             reel.Symbols = Config.Layout[j];
-            reel.ReelPosition = UnityEngine.Random.Range(0, reel.Symbols.Count - 1);
+            reel.ReelPosition = UnityEngine.Random.Range(0, reel.Symbols.Count);
             reel.SwapAnimationDoober = SwapAnimationDoober;
             reel.MachineName = MachineName;
         }
@@ -359,6 +359,7 @@ public class SlotMachineView : ScreenBehavior
                 
                 dragging = true;
                 dragDelta = 0;
+                dragVelocity.Clear();
                 
                 RaiseClearAnimations();
             }
@@ -1170,7 +1171,7 @@ public class SlotMachineView : ScreenBehavior
             {
                 GameLogic.UI.MachineCreditEmitter.Emit(15, 0.6f, Rect.MinMaxRect(-20f, 200f, 20f, 100f));
             }
-            if (GameLogic.UI.FlyupTextPrefab != null)
+            if (GameLogic.UI.FlyupTextPrefab != null && GameLogic.UI.MachineCreditEmitter != null)
             {
                 Vector3 flyupPosition = GameLogic.UI.MachineCreditEmitter.transform.position + new Vector3(50f, 0f, -20f);
                 FlyupText flyup = Instantiate(GameLogic.UI.FlyupTextPrefab, flyupPosition, Quaternion.identity) as FlyupText;
@@ -1480,7 +1481,7 @@ public class SlotMachineView : ScreenBehavior
     /// <param name="syncData">Sync data.</param>
     public void StopSpinning(int reelIndex, bool instant, List<int> anticipationSymbols, SyncReelStopData syncData)
     {
-        this.Reels[reelIndex].CompleteSpinAt(this.SlotsStateMachine.LastSpin.Result.FinalPositions[reelIndex], false, anticipationSymbols, syncData);
+        this.Reels[reelIndex].CompleteSpinAt(this.SlotsStateMachine.LastSpin.Result.FinalPositions[reelIndex], instant, anticipationSymbols, syncData);
     }
 
     /// <summary>
