@@ -63,9 +63,10 @@ public class SlotsAudioManager : MonoBehaviour {
 				AudioSource src = BuildNewAudioSource();
 				playingSources.Add (src);
 				src.clip = clip;
+				src.volume = vol;
 				src.time = offset;
 				src.Play();
-				StartCoroutine(LoopEnd(src, length, vol));
+				StartCoroutine(LoopEnd(src, length < 0f ? clip.length - offset : length, vol));
 				return clip.length-offset;
 			}
         }
@@ -76,7 +77,7 @@ public class SlotsAudioManager : MonoBehaviour {
 	{
 		if(soundFiles.Count > 0){
 			int rand = Random.Range(0, soundFiles.Count);
-			return SlotsAudioManager.Instance.Play(soundFiles[rand], 1.0f, 0.0f, -1f);
+			return SlotsAudioManager.Instance.Play(soundFiles[rand], vol, offset, -1f);
 		}
 		return 0;
 	}
@@ -84,8 +85,12 @@ public class SlotsAudioManager : MonoBehaviour {
     public float PlayFromSet(List<string> soundNames, float vol = 1.0f, float offset = 0.0f)
     {
 		
+		if(soundNames.Count == 0)
+		{
+			return 0;
+		}
 		string selectedSoundName = soundNames[Random.Range(0, soundNames.Count)];
-		return SlotsAudioManager.Instance.Play(Resources.Load("Audio/" + selectedSoundName) as AudioClip, 1f, 0f, -1f);
+		return SlotsAudioManager.Instance.Play(Resources.Load("Audio/" + selectedSoundName) as AudioClip, vol, offset, -1f);
     }
 
     public void Stop() {
@@ -93,7 +98,7 @@ public class SlotsAudioManager : MonoBehaviour {
     }
 	
 	public AudioSource Loop (string sound, string machineName, float vol=1.0f, float startOffset=0, float totalLength=5, AudioClip endingClip=null) {
-		return Loop ( GetSound(sound, machineName), 1.0f, 0f, 5f, null);
+		return Loop ( GetSound(sound, machineName), vol, startOffset, totalLength, endingClip);
 	}
 	
 	
@@ -104,6 +109,7 @@ public class SlotsAudioManager : MonoBehaviour {
 			playingSources.Add (src);
 			src.clip = clip;
 			src.loop = true;
+			src.volume = vol;
 			src.time = startOffset;
 			src.Play();
 			if(endingClip != null){
@@ -145,6 +151,7 @@ public class SlotsAudioManager : MonoBehaviour {
 				playingSources.Remove(src);
 			}
 			src.Stop();
+			Destroy(src.gameObject);
 		}
 	}
 	
