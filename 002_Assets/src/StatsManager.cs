@@ -202,8 +202,8 @@ public class StatsManager {
 		if(user.Stats.LastPossibleSessionEnd.HasValue && (DateTime.UtcNow - user.Stats.LastPossibleSessionEnd.Value).TotalSeconds > SESSION_TIMEOUT){
 			newSession = true;
 			Initialized = false;
-			Init(false);
 			InitializedByLoad = false;
+			Init(false);
 		}
 
 		if(newSession){
@@ -736,6 +736,8 @@ public class StatsManager {
 
 		user.Stats.CreditInflow.Clear ();
 		user.Stats.CreditOutflow.Clear ();
+		user.Stats.WheelSpinInflow.Clear ();
+		user.Stats.VIPPointInflow.Clear ();
 
 		UserManager.Instance.Save (true);
 	}
