@@ -30,6 +30,11 @@ public class SymbolBGEffect : MonoBehaviour
 
         sprite.color = new Color(1,1,1,0);
 
+        if(Seq != null)
+        {
+            Seq.Kill();
+        }
+
         Seq = new Sequence();
 
         Seq.Append(HOTween.To(sprite, DURATION_FLASH, new TweenParms().Prop("color", new Color(1, 1, 1, 1))));
