@@ -198,7 +198,7 @@ public class SymbolView : MonoBehaviour, ISymbolView
         seq.Play();
         RunningSequences.Add(seq);
 
-        if(!string.IsNullOrEmpty(SwappedSymbol.MatchAnimation))
+        if(SwappedSymbol != null && !string.IsNullOrEmpty(SwappedSymbol.MatchAnimation))
         {
             //This is custom matchAnimation, check all match Animations to be safe
             if(focusLevel == FocusLevel.Animation || focusLevel == FocusLevel.FlashAnimation)
