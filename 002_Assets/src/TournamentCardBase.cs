@@ -8,12 +8,14 @@ public class TournamentCardBase : MonoBehaviour
 {
     public tk2dSprite ProfilePic;
     string profilePicId;
+    string requestedPicId;
 
     //cache downloaded profile pictures
     public static Dictionary<string, Texture2D> ProfilePictures = new Dictionary<string, Texture2D>();
 
     protected void SetupProfilePic(TournamentPlayer player)
     {
+        requestedPicId = player.FacebookId;
         if (this.isActiveAndEnabled && !string.IsNullOrEmpty(player.FacebookId))
         {
             if (profilePicId != player.FacebookId)
@@ -32,7 +34,7 @@ public class TournamentCardBase : MonoBehaviour
                         (texture2D) =>
                         {
                             //ignore this callback if this profile is disabled
-                            if (!this.isActiveAndEnabled) return;
+                            if (!this.isActiveAndEnabled || requestedPicId != player.FacebookId) return;
 
                             if (texture2D == null)
                             {
@@ -111,7 +113,8 @@ public class TournamentCardBase : MonoBehaviour
         yield return www;
         if (callback != null)
         {
-            callback(www.texture);
+            callback(string.IsNullOrEmpty(www.error) ? www.texture : null);
         }
+        www.Dispose();
     }
 }
