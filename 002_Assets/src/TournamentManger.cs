@@ -69,11 +69,16 @@ public class TournamentManger
                 StartTime = startTime,
                 UserLevelAtTournamentStart = queryLevel,
 
-                Opponents = ParseOpponents(result["opponents"] as List<object>)
+                Opponents = ParseOpponents(result.ContainsKey("opponents") ? result["opponents"] as List<object> : null)
             };
 
             if (tournament.Opponents == null)
             {
+                tournamentsRequested.Remove(machineName);
+                if (error != null)
+                {
+                    error();
+                }
                 return;
             }
 
@@ -464,7 +469,7 @@ public class TournamentManger
     public void SubmitTournamentEntry(string machineName)
     {
         var recordingEnabled = UserManager.Instance.GetExperiment("TournamentRecordingEnabled") == 1;
-        if (recordingEnabled && turnsBeingSent.Contains(machineName))
+        if (!recordingEnabled || turnsBeingSent.Contains(machineName))
         {
             return;
         }
@@ -483,6 +488,7 @@ public class TournamentManger
 
         if (dataPoints.Count == 0)
         {
+            turnsBeingSent.Remove(machineName);
             return;
         }
 
