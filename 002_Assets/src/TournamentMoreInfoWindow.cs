@@ -161,7 +161,7 @@ public class TournamentMoreInfoWindow : MonoBehaviour
         User user = UserManager.Instance.User;
 
         int linesCount = HistoryLines.Count;
-        HistoryPages = (user.TournamentCollection.History.Count / linesCount) + 1;
+        HistoryPages = Math.Max(1, (user.TournamentCollection.History.Count + linesCount - 1) / linesCount);
 
         int count = 0;
         foreach (TournamentInfoLines ti in HistoryLines)
