@@ -495,9 +495,9 @@ public class TournamentWindow : MonoBehaviour {
 			var timeSinceLadderUpdate = now - LastLadderUpdateTime;
 			// Refresh the ladder every 10 seconds, right away when the rank number drops (the
 			// player moved up), and once more in the final second.
-			if (timeSinceLadderUpdate.TotalSeconds > 10 || resultRank < lastPlaceInTournament || (TotalSeconds < 1 && !HasDoneLastSecondUpdate))
+			if (timeSinceLadderUpdate.TotalSeconds > 10 || resultRank < lastPlaceInTournament || (TotalSeconds < 2 && !HasDoneLastSecondUpdate))
 			{
-					if (TotalSeconds < 1)
+					if (TotalSeconds < 2)
 						HasDoneLastSecondUpdate = true;
 
 					if (resultRank == lastPlaceInTournament)
@@ -641,7 +641,7 @@ public class TournamentWindow : MonoBehaviour {
 
         if (update)
         {
-            userContainer.UpdateInfo(localPlayer, slidepos, (int)tournament.UserCurrentScore, true, wonOneSpin, (userSlidePos - 1f) * .125f);
+            userContainer.UpdateInfo(localPlayer, resultRank, (int)tournament.UserCurrentScore, true, wonOneSpin, (userSlidePos - 1f) * .125f);
             containerOp1.UpdateInfo(op1.Player, oppId1, (int)op1.CurrentScore, false, true, (oppSlidePos1 - 1f) * .125f);
             containerOp2.UpdateInfo(op2.Player, oppId2, (int)op2.CurrentScore, false, true, (oppSlidePos2 - 1f) * .125f);
         }
