@@ -27,9 +27,16 @@ public class UnityRunner : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
-		if (Queue.Count > 0)
+		System.Action action = null;
+		lock (Queue)
 		{
-			System.Action action = Queue.Dequeue();
+			if (Queue.Count > 0)
+			{
+				action = Queue.Dequeue();
+			}
+		}
+		if (action != null)
+		{
 			action();
 		}
 	}
@@ -38,6 +45,9 @@ public class UnityRunner : MonoBehaviour
 	{
 		if (action == null) return;
 		
-		Queue.Enqueue(action);
+		lock (Queue)
+		{
+			Queue.Enqueue(action);
+		}
 	}
 }
