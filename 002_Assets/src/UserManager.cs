@@ -61,7 +61,7 @@ public class UserManager
     {
         if (!string.IsNullOrEmpty(PlatformConstants.FACEBOOK_APP_ID))
         {
-            var waitingForFBAuth = false;
+            var waitingForFBAuth = true;
 
             FB.Init(() =>
             {
@@ -810,6 +810,10 @@ public class UserManager
                 resultCallback(false, 0);
             });
         }
+        else
+        {
+            resultCallback(false, 0);
+        }
     }
 
     public double GrantLoginReward()
@@ -873,9 +877,9 @@ public class UserManager
                 }
             }
         }
-        catch (Exception)
+        catch (Exception e)
         {
-
+            Debug.LogException(e);
         }
     }
 

@@ -72,7 +72,7 @@ namespace UnityEngine
 			Console.Error.WriteLine("Error: " + Text(message));
 		}
 
-		internal static void LogException(Exception e)
+		public static void LogException(Exception e)
 		{
 			Console.Error.WriteLine("Exception: " + e);
 		}
