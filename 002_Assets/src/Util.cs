@@ -68,6 +68,7 @@ class Util
     public static string CreditFormat(double value, bool roundToThousands = false, bool roundToMillions = false, DecimalFormat decimals = DecimalFormat.NoDecimals)
     {
         string suffix = string.Empty;
+        double originalValue = value;
         if (roundToMillions && value > 1000000)
         {
             suffix = "M";
@@ -86,7 +87,7 @@ class Util
                 showDecimals = false;
                 break;
             case DecimalFormat.NoDecimalsOverMillion:
-                if (value > 1000000)
+                if (originalValue > 1000000)
                 {
                     showDecimals = false;
                 }
