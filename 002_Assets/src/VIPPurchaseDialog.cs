@@ -311,7 +311,7 @@ public class VIPPurchaseDialog : DialogView
         {
             // The celebration dialog replaces the message dialog when one is assigned. Otherwise
             // the message dialog shows its own success state.
-            this.MessageDialog.gameObject.SetActive(false);
+            if (this.MessageDialog != null) this.MessageDialog.gameObject.SetActive(false);
             this.CelebrationDialog.gameObject.SetActive(true);
         }
         else if (this.MessageDialog != null)
