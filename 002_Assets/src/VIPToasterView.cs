@@ -80,7 +80,7 @@ public class VIPToasterView : ToasterView
         PointRequirement = nextVIPTier.PointRequirement;
 		Range = nextVIPTier.PointRequirement - curVIPTier.PointRequirement;
 
-		float progress = 1;
+		float progress = 0;
 		if (Range != 0)
         {
 			progress = (float)(PointRequirement - (int)CurrentVIPPoints) / Range;
@@ -140,7 +140,7 @@ public class VIPToasterView : ToasterView
         set
         {
             currentVIPPoints = value;
-            float percent = 1;
+            float percent = 0;
             if (Range != 0)
             {
                 percent = (float)(PointRequirement - (int)CurrentVIPPoints) / Range;
