@@ -113,7 +113,7 @@ public class WheelSpinner : MonoBehaviour
                 {
                     velocity += d;
                 }
-                velocity /= dragVelocity.Count;
+                if (dragVelocity.Count > 0) { velocity /= dragVelocity.Count; }
                 velocity *= -180f;
                 if (Math.Abs(velocity) < 5)
                 {
