@@ -192,8 +192,7 @@ public class BonusTests : IDisposable
 		AssertCredited(machine);
 	}
 
-	[Fact]
-	public void HiLoRoundCreditsTheStepReached()
+	HiLoBonusView HiLoView()
 	{
 		HiLoBonusView view = View<HiLoBonusView>("HiLoBonus");
 		Transform root = view.transform;
@@ -217,7 +216,13 @@ public class BonusTests : IDisposable
 		cardPrefab.FrontBG = Sprite("Front", card.transform);
 		cardPrefab.BackBG = Sprite("Back", card.transform);
 		view.CardPrefab = cardPrefab;
+		return view;
+	}
 
+	[Fact]
+	public void HiLoRoundCreditsTheStepReached()
+	{
+		HiLoBonusView view = HiLoView();
 		BonusStateMachine machine = Begin(view, new StartHiLoState());
 
 		string[] low = { "2", "3", "4", "5", "6", "7" };
@@ -234,6 +239,22 @@ public class BonusTests : IDisposable
 		});
 		// the reward of the step the player reached in the workbook's table, scaled by the bet
 		Assert.Contains(machine.TotalWinnings, new double[] { 0, 1, 2, 4, 8, 15, 30 }.Select(r => r * Bet));
+		AssertCredited(machine);
+	}
+
+	[Fact]
+	public void HiLoLastGuessLowOnAnAceLosesTheRound()
+	{
+		HiLoBonusView view = HiLoView();
+		BonusStateMachine machine = Begin(view, new StartHiLoState());
+		Assert.True(Host.RunUntil(() => view.LoButton.enabled, 2000));
+		// the ace on the table, on the round's only guess
+		machine.TransitionTo(new ChoicesHiLoState(Bet, 14, 0, 1));
+
+		view.LoButton.SimulateClick();
+		PlayUntilComplete(() => { });
+
+		Assert.Equal(0, machine.TotalWinnings);
 		AssertCredited(machine);
 	}
 

@@ -56,6 +56,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void DailyWheelAtALevelWithoutPayoutsKeepsTheDailySpin()
+		{
+			// the shipped payouts cover levels 1-3; the lobby builds the daily wheel without bundles
+			User user = NewUser();
+			user.Exp = GameConfig.Instance.Levels[3].RequiredExp;
+			user.CheckLevelUp();
+			user.LastCollection = DateTime.Now - TimeSpan.FromMinutes(user.DailyBonusMinuteDuration + 1);
+			double credits = user.Credits;
+			LobbyDailyBonusWheelMachine wheel = new LobbyDailyBonusWheelMachine(GameConfig.Instance.WheelRewards, GameConfig.Instance.WheelRewardPayouts, null, user);
+
+			Assert.Null(wheel.Spin());
+			Assert.True(wheel.CanSpin());
+			Assert.Equal(credits, user.Credits);
+		}
+
+		[Fact]
 		public void TournamentStandingDecidesTheReward()
 		{
 			User user = NewUser();
