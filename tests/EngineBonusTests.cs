@@ -315,6 +315,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void WheelWithAOneStepDrawEndsOnADeathThatPaysNothing()
+		{
+			// a Steps sheet whose only row is a single step: the round is its death step alone
+			WheelConfig config = new WheelConfig(TestData.Open("WheelBonus"));
+			config.PossibleSteps.Clear();
+			config.PossibleSteps.Add(new WheelSteps { Steps = 1, Weight = 1 });
+
+			List<WheelResult> steps = new WheelBonusMachine(config).GetResults(Bet).ToList();
+
+			Assert.Single(steps);
+			Assert.InRange(steps[0].Steps, 1, config.SpinMax);
+			Assert.Equal(0, steps[0].Winning);
+		}
+
+		[Fact]
 		public void PyramidFirstRoundKeepsPickingUntilTheMinimumPrizesAndFiveCredits()
 		{
 			TestData.LoadGameConfig();
