@@ -29,6 +29,7 @@ public class SlotTests : IDisposable
 	public void Dispose()
 	{
 		Host.Reset();
+		SlotLoader.LatestLoader = null;
 		UserManager.Instance.SetExperimentOverrides(new List<Experiment>());
 		Console.SetError(stderr);
 	}
@@ -119,12 +120,8 @@ public class SlotTests : IDisposable
 		Host.RegisterResource("ClassicMachine", prefab);
 		Tests.TestData.Dialog<HelpDialog>("LoadingPanel");	// the machine's help, which a new player sees first
 
-		GameObject loaderObject = new GameObject("SlotLoader");
-		loaderObject.SetActive(false);
-		SlotLoader loader = loaderObject.AddComponent<SlotLoader>();
-		loader.Progress = Add<LoadingBar>("Progress", loaderObject.transform);
-		loader.Progress.HighlightSprite = Add<tk2dSlicedSprite>("Highlight", loader.Progress.transform);
-		loader.LoadCam = Add<Camera>("LoadCam", loaderObject.transform);
+		SlotLoader loader = InactiveLoader();
+		GameObject loaderObject = loader.gameObject;
 		loader.ReelPrefab = ReelPrefab();
 		DoubleOrNothingView doubleOrNothing = Host.CreatePrefab("DoubleOrNothing").AddComponent<DoubleOrNothingView>();
 		doubleOrNothing.CardSprite = Add<tk2dSprite>("Card", doubleOrNothing.transform);
@@ -134,6 +131,49 @@ public class SlotTests : IDisposable
 
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<GameLogic>() != null, 100));
 		return Object.FindObjectOfType<GameLogic>();
+	}
+
+	// The Slot scene's loader object, made inactive so that its fields are set before it wakes.
+	static SlotLoader InactiveLoader()
+	{
+		GameObject loaderObject = new GameObject("SlotLoader");
+		loaderObject.SetActive(false);
+		SlotLoader loader = loaderObject.AddComponent<SlotLoader>();
+		loader.Progress = Add<LoadingBar>("Progress", loaderObject.transform);
+		loader.Progress.HighlightSprite = Add<tk2dSlicedSprite>("Highlight", loader.Progress.transform);
+		loader.LoadCam = Add<Camera>("LoadCam", loaderObject.transform);
+		return loader;
+	}
+
+	// The Slot scene with only its loader and the LoadTarget the lobby leaves; returns the level the loader asks for.
+	static string Load(string machine, string loadType)
+	{
+		LoadTarget target = new GameObject("LoadTarget").AddComponent<LoadTarget>();
+		target.MachineName = machine;
+		target.LoadType = loadType;
+		SlotLoader loader = InactiveLoader();
+		GameObject loaderObject = loader.gameObject;
+		string asked = null;
+		Action<string> onLevel = level => asked = level;
+		Host.LevelRequested += onLevel;
+		loaderObject.SetActive(true);
+		Host.RunUntil(() => asked != null, 200);
+		Host.LevelRequested -= onLevel;
+		return asked;
+	}
+
+	[Fact]
+	public void ALocalMachineWithoutItsPrefabSendsThePlayerBackToTheLobbyLoader()
+	{
+		Assert.Equal("LobbyLoader", Load("Classic3", "Local"));
+		Assert.Equal("", errors.ToString());
+	}
+
+	[Fact]
+	public void AMachineWhoseDownloadFailsTwiceReturnsToTheLobbyLoaderBothTimes()
+	{
+		Assert.Equal("LobbyLoader", Load("Classic", "Remote"));
+		Assert.Equal("LobbyLoader", Load("Classic", "Remote"));
 	}
 
 	[Fact]
