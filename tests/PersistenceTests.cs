@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Engine;
+using Serialization;
 using UnityEngine;
 using Xunit;
 
@@ -47,5 +48,21 @@ public class PersistenceTests
 		}
 		persistence.LoadUser(u => loaded = u);
 		Assert.Equal(777, loaded.Credits);
+	}
+
+	[Fact]
+	public void TheBackupMadeAfterAHundredSavesHoldsTheSaveJustWritten()
+	{
+		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "persistence-tests-" + Guid.NewGuid().ToString("N"));
+		LocalFilePersistence persistence = new LocalFilePersistence();
+		User user = new User();
+		for (int save = 1; save <= 101; save++)
+		{
+			user.Credits = save;
+			persistence.SaveUser(user, null);
+		}
+
+		User backup = UnitySerializer.DeserializeFromFile<User>(LocalFilePersistence.BACKUP_DATA_FILE);
+		Assert.Equal(101, backup.Credits);
 	}
 }
