@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Engine;
 using UnityEngine;
 using Xunit;
@@ -124,8 +125,8 @@ public class BonusTests : IDisposable
 		Assert.Equal(StartCredits + machine.TotalWinnings, user.Credits);
 	}
 
-	[Fact]
-	public void WheelRoundCreditsTheStepsWon()
+	// the wheel view as its prefab holds it
+	WheelBonusView WheelView()
 	{
 		WheelBonusView view = View<WheelBonusView>("WheelBonus");
 		Transform root = view.transform;
@@ -148,15 +149,49 @@ public class BonusTests : IDisposable
 		}).ToArray();
 		view.StartStep = Tests.TestData.Child("Start", root);
 		view.WinningText = Text("Winnings", root);
+		return view;
+	}
 
-		BonusStateMachine machine = Begin(view, new WheelGameState());
-
+	// the player flicks the wheel whenever it waits for a spin
+	void SpinUntilComplete(WheelBonusView view)
+	{
 		PlayUntilComplete(() =>
 		{
 			if (view.Spinner.DragModeEnabled)
 				view.Spinner.DragSpin(-301f);
 		});
+	}
+
+	[Fact]
+	public void WheelRoundCreditsTheStepsWon()
+	{
+		WheelBonusView view = WheelView();
+
+		BonusStateMachine machine = Begin(view, new WheelGameState());
+
+		SpinUntilComplete(view);
 		Assert.True(machine.TotalWinnings > 0);
+		AssertCredited(machine);
+	}
+
+	// A wheel whose config stakes the ante the machine's spins collected pays its steps on that ante, not on the
+	// bet the player has on now.
+	[Fact]
+	public void WheelRoundOnTheAntePaysTheStepsOnTheAnte()
+	{
+		const double Ante = 250;
+		WheelBonusView view = WheelView();
+		user.GetResource("BonusFragmentClassicAnte").Count = Ante;
+		Host.RunFrames(1);
+		((WheelBonusMachine)((BonusStateMachine)view.GetStateMachine()).Machine).Config.UseAnteResource = true;
+
+		BonusStateMachine machine = Begin(view, new WheelGameState());
+		// the steps the engine drew, as the round hands them to the view
+		double stepsWon = ((Queue<WheelResult>)typeof(WheelBonusView).GetField("Results", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).Sum(r => r.Winning);
+
+		SpinUntilComplete(view);
+		Assert.Equal(stepsWon * Ante, machine.TotalWinnings);
+		Assert.Equal(0, user.GetResource("BonusFragmentClassicAnte").Count);
 		AssertCredited(machine);
 	}
 
