@@ -223,4 +223,24 @@ public class SlotTests : IDisposable
 
 		Assert.True(GameLogic.IsMachineProgressive("Classic"));
 	}
+
+	[Fact]
+	public void AMachineBackgroundWithoutBonusMusicStartsSilentForAPlayerWhoMutedMusic()
+	{
+		user.MuteMusic = true;
+		// a machine prefab's background that leaves the bonus music unassigned
+		GameObject background = new GameObject("Background");
+		background.SetActive(false);
+		background.AddComponent<tk2dSprite>();
+		BGManager bg = background.AddComponent<BGManager>();
+		bg.SlotMusic = Add<AudioSource>("SlotMusic", background.transform);
+		bg.FreeSpinMusic = Add<AudioSource>("FreeSpinMusic", background.transform);
+		bg.ProgressiveMusic = Add<AudioSource>("ProgressiveMusic", background.transform);
+		background.SetActive(true);
+		Host.RunFrames(1);
+
+		Assert.Equal(0f, bg.SlotMusic.volume);
+		Assert.Equal(0f, bg.ProgressiveMusic.volume);
+		Assert.Equal("", errors.ToString());
+	}
 }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Assets.SlotMachineLogic;
 using Engine;
 using UnityEngine;
 using Xunit;
@@ -163,5 +164,26 @@ public class UITests : IDisposable
 		Assert.Empty(ui.DialogManager.GetCurrentDialogs());
 		Assert.False(ui.ModalBG.activeSelf);
 		Assert.True(blockComplete);
+	}
+
+	[Fact]
+	public void AToasterQueuedWhileTheLastOneSlidesOutIsShown()
+	{
+		UILogic ui = BuildUI();
+		ToasterView prefab = Tests.TestData.Wire(Host.CreatePrefab("Toaster").AddComponent<ToasterView>());
+		ui.VIPToasterPrefab = prefab;
+		ui.ProgressiveToasterPrefab = prefab;
+
+		// as the level-up dialog shows the VIP toaster and dismisses it when it closes
+		ToasterConfig vip = ui.ShowVIPToaster(new ToasterConfig { Title = "VIP", IgnoreDuration = true });
+		Host.RunFrames(10);
+		ui.Toaster.DismissToaster(vip);
+		Host.RunFrames(2);
+		// as the persisted logic announces a tournament award, while the VIP toaster still slides out
+		ui.ShowProgressiveToaster(new ToasterConfig { Title = "Award" });
+		Host.RunFrames((int)(1f / Host.FrameTime));
+
+		ToasterView shown = Assert.Single(UnityEngine.Object.FindObjectsOfType<ToasterView>());
+		Assert.Equal("Award", shown.TitleText.text);
 	}
 }
