@@ -42,7 +42,7 @@ public class LobbyTests : IDisposable
 	}
 
 	// A visit: back to the LobbyLoader scene, which asks for Lobby1, whose lobby logic then starts.
-	LobbyLogic Visit()
+	LobbyLogic Visit(Action<MapCard> prefab = null)
 	{
 		Application.LoadLevel("LobbyLoader");
 		Wire(Child("LobbyLoader", null).AddComponent<LobbyLoaderLogic>());
@@ -52,6 +52,8 @@ public class LobbyTests : IDisposable
 		lobby.Cards = new List<MapCard>();
 		lobby.LevelUI = Wire(Child("Level", root.transform).AddComponent<LobbyLevelUI>());
 		lobby.MapCardPrefab = Wire(Host.CreatePrefab("MapCard").AddComponent<MapCard>());
+		if (prefab != null)
+			prefab(lobby.MapCardPrefab);
 		lobby.MapDotPrefab = Host.CreatePrefab("MapDot").AddComponent<MapDot>();
 		lobby.MapDotPrefab.gameObject.AddComponent<tk2dSprite>();
 		lobby.MapContent = Child("MapContent", root.transform);
@@ -126,5 +128,16 @@ public class LobbyTests : IDisposable
 
 		PurchaseDialog store = Open<PurchaseDialog>();
 		Assert.True(store != null && store.CustomerSupportButton.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ALockedMachinesCardWithoutALockedTextStillShowsItsLock()
+	{
+		Boot();
+		LobbyLogic lobby = Visit(card => card.LockedTextObject = null);
+
+		MapCard locked = lobby.Cards.Single(c => c.MachineName == "Classic2");
+		Assert.True(locked.LockedLevel.gameObject.activeSelf);
+		Assert.False(locked.PlayTextObject.activeSelf);
 	}
 }
