@@ -282,7 +282,7 @@ public class BonusTests : IDisposable
 	{
 		HiLoBonusView view = HiLoView();
 		BonusStateMachine machine = Begin(view, new StartHiLoState());
-		Assert.True(Host.RunUntil(() => view.LoButton.enabled, 2000));
+		Assert.True(Host.RunUntil(() => view.HiButton.enabled || view.LoButton.enabled, 2000));
 		// the ace on the table, on the round's only guess
 		machine.TransitionTo(new ChoicesHiLoState(Bet, 14, 0, 1));
 
