@@ -125,7 +125,7 @@ public class PreLobbyLogic : MonoBehaviour
 			string user_browser = userAgentSplit[0];
 			string user_browser_version = userAgentSplit[1];
 		   
-		    WelneRex.Instance.setBrowserInfo(user_browser, user_browser_version); 
+		    AmplitudeWeb.Instance.setBrowserInfo(user_browser, user_browser_version); 
 		}
 	}
 

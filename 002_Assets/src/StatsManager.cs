@@ -46,9 +46,9 @@ public class StatsManager {
 			if(ampConfig != null){
 				string key = ampConfig.Key;
 				bool logging = false;
-				WelneRex.Instance.init(key);
-				WelneRex.Instance.startSession();
-				WelneRex.Instance.logging = logging;
+				AmplitudeWeb.Instance.init(key);
+				AmplitudeWeb.Instance.startSession();
+				AmplitudeWeb.Instance.logging = logging;
 			}
 			Initialized = true;
 			InitializedByLoad = byLoad;
@@ -66,7 +66,7 @@ public class StatsManager {
 
 	public void SetUserId(string userId) {
 		if(PlatformConstants.GetConfig<AmplitudeConfig>() != null) {			
-			WelneRex.Instance.setUserId(userId);
+			AmplitudeWeb.Instance.setUserId(userId);
 		}
 	}
 
@@ -175,9 +175,9 @@ public class StatsManager {
 		Dictionary<string, object> attributes = new Dictionary<string, object> ();
 		AppendSegmentationStats (attributes);
 
-		WelneRex.Instance.setUserProperties (attributes);
+		AmplitudeWeb.Instance.setUserProperties (attributes);
 
-		WelneRex.Instance.logEvent (eventName, parameters);
+		AmplitudeWeb.Instance.logEvent (eventName, parameters);
 	}
 
 	public void EndTimedEvent(string eventName){
@@ -537,7 +537,7 @@ public class StatsManager {
 
 		if(CLV > 0){
 			Adjust.trackRevenue((long)(CLV), null, null);
-			WelneRex.Instance.logRevenue(id, 1, CLV / 100.0);
+			AmplitudeWeb.Instance.logRevenue(id, 1, CLV / 100.0);
 			
 			FB.AppEvents.LogPurchase((float)(CLV / 100.0), "USD", null);
 		}
@@ -656,7 +656,7 @@ public class StatsManager {
 		Debug.Log ("Session ended at: " + user.Stats.LastPossibleSessionEnd);
 		UserManager.Instance.Save(true);
 
-		WelneRex.Instance.endSession();
+		AmplitudeWeb.Instance.endSession();
 	}
 	
 	public void SendSessionEndData(){

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the Amplitude analytics client, base class of the project's WelneRex. There is no
+ * Stand-in for the Amplitude analytics client, base class of the project's AmplitudeWeb. There is no
  * analytics service here: calls are recorded nowhere, and with logging on each one is written
  * through Debug.Log. The device id is made once per client.
  */

@@ -15,17 +15,17 @@ using AmplitudeNS.MiniJSON;
  * Amplitude integration for C#. Do logging through your scripts.
  *
  * Quick start:
- * WelneRex.Instance.init("YOUR_API_KEY", "userId");
- * WelneRex.Instance.logEvent("EVENT_IDENTIFIER");
+ * AmplitudeWeb.Instance.init("YOUR_API_KEY", "userId");
+ * AmplitudeWeb.Instance.logEvent("EVENT_IDENTIFIER");
  * 
  * For more information on the Amplitude HTTP API visit https://amplitude.zendesk.com/hc/en-us/articles/204771828
  */
-public class WelneRex : Amplitude
+public class AmplitudeWeb : Amplitude
 {
 	/// <summary>
 	/// Created on the first read of Instance and reused afterwards.
 	/// </summary>
-	protected static WelneRex instance;
+	protected static AmplitudeWeb instance;
 	
 	protected string apiKey;
 	protected string userId;
@@ -47,7 +47,7 @@ public class WelneRex : Amplitude
 	/**
 	 * Constructor of the class.
 	 */
-	public WelneRex ()
+	public AmplitudeWeb ()
 	{
 		this.requests = new List<WWW>();
 	}
@@ -55,10 +55,10 @@ public class WelneRex : Amplitude
 	/**
 	 * Singleton instance.
 	 */
-	public static WelneRex Instance
+	public static AmplitudeWeb Instance
 	{
 		get {
-			if ( instance == null ) instance = new WelneRex();
+			if ( instance == null ) instance = new AmplitudeWeb();
 			return instance;
 		}
 	}
@@ -70,7 +70,7 @@ public class WelneRex : Amplitude
 	{
 		// A null argument is serialized as an empty JSON object.
 		string json = Json.Serialize(data ?? new Dictionary<string, object>());
-		Log(string.Format("WelneRex apiCall with data {0}", json));
+		Log(string.Format("AmplitudeWeb apiCall with data {0}", json));
 
 		WWWForm form = new WWWForm();
 		form.AddField("api_key", this.apiKey);
@@ -104,7 +104,7 @@ public class WelneRex : Amplitude
 
 		requests = queue;
 
-		Debug.Log("WelneRex pending WWW count: " + requests.Count);
+		Debug.Log("AmplitudeWeb pending WWW count: " + requests.Count);
 		return w;
 	}
 
