@@ -71,8 +71,7 @@ namespace Engine
                 List<PyramidProgressiveResult> Pool = new List<PyramidProgressiveResult> ();
 	            foreach(PyramidProgressiveResult item in config.PossibleResults[currentRow])
 	            {
-	                var klashik = (PyramidProgressiveResult)item;
-	                Pool.Add (klashik);
+	                Pool.Add (item);
 	            }
 
                 // when forcing a jackpot, stay on the row that holds the ensured jackpot
@@ -170,8 +169,7 @@ namespace Engine
                 List<PyramidProgressiveResult> Pool = new List<PyramidProgressiveResult> ();
 	            foreach(PyramidProgressiveResult item in config.PossibleResults[currentRow])
 	            {
-	                var klashik = (PyramidProgressiveResult)item;
-	                Pool.Add (klashik);
+	                Pool.Add (item);
 	            }
                 Pool.Shuffle(Rand);
 
