@@ -35,13 +35,13 @@ namespace Engine
             if (!user.HasFlag("firstJackpotPlayed"))
             {
                 user.SetFlag("firstJackpotPlayed");
-                AddedCredits = 5;
+                AddedCredits = PyramidProgressiveConfig.FtueMinWinMult;
             }
             bool jackpotTutorial = !user.HasFlag("firstJackpotClaimed");
             string ensuredBonusName = "";
 
             // check if any jackpot is nearing completion and should be forced, so that user doesn't always lose
-            if (jackpotTutorial && user.GetJackpotSessions(config.Name, "MiniJackpot") >= 3)
+            if (jackpotTutorial && user.GetJackpotSessions(config.Name, "MiniJackpot") >= PyramidProgressiveConfig.FtueJackpotBumper)
             {
                 HasScript = true;
                 ensuredBonusName = "MiniJackpot";

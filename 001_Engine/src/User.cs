@@ -744,17 +744,17 @@ namespace Engine
 				case "MiniJackpot":
 					resetDelay = config.MiniResetDelay;
 					resetSD = config.MiniResetStandardDeviation;
-                    cap = config.MiniJackpotCap * CalculateReward(timeSinceReset / (60 * 60));
+                    cap = config.MiniJackpotCap * CalculateReward(timeSinceReset / ProgressiveJackpotConfig.MiniJackpotCapTime);
 					break;
 				case "MajorJackpot":
 					resetDelay = config.MajorResetDelay;
 					resetSD = config.MajorResetStandardDeviation;
-                    cap = config.MajorJackpotCap * CalculateReward(timeSinceReset / (60 * 60 * 24));
+                    cap = config.MajorJackpotCap * CalculateReward(timeSinceReset / ProgressiveJackpotConfig.MajorJackpotCapTime);
 					break;
 				case "GrandJackpot":
 					resetDelay = config.GrandResetDelay;
 					resetSD = config.GrandResetStandardDeviation;
-					cap = config.GrandJackpotCap * CalculateReward(timeSinceReset / (60 * 60 * 24 * 7));
+					cap = config.GrandJackpotCap * CalculateReward(timeSinceReset / ProgressiveJackpotConfig.GrandJackpotCapTime);
 					break;
 				default:
 					return data;
@@ -800,11 +800,11 @@ namespace Engine
 			switch (jackpot)
 			{
 				case "MiniJackpot":
-					return config.MiniJackpotCap * CalculateReward(timeSinceStart / (60 * 60.0));
+					return config.MiniJackpotCap * CalculateReward(timeSinceStart / ProgressiveJackpotConfig.MiniJackpotCapTime);
 				case "MajorJackpot":
-                    return config.MajorJackpotCap * CalculateReward(timeSinceStart / (60 * 60 * 24.0));
+                    return config.MajorJackpotCap * CalculateReward(timeSinceStart / ProgressiveJackpotConfig.MajorJackpotCapTime);
 				case "GrandJackpot":
-                    return config.GrandJackpotCap * CalculateReward(timeSinceStart / (60 * 60 * 24 * 7.0));
+                    return config.GrandJackpotCap * CalculateReward(timeSinceStart / ProgressiveJackpotConfig.GrandJackpotCapTime);
 			}
 			return 0;
 		}

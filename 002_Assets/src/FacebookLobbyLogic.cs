@@ -244,7 +244,7 @@ public class FacebookLobbyLogic : MonoBehaviour
         if (facebookUser == null)
         {
             StatsManager.Instance.LogEvent("ParseNewUser", new Dictionary<string, object>());
-            facebookUser = new User { Credits = 25000 };
+            facebookUser = new User { Credits = PlatformConstants.StartingCredits };
             facebookUser.EnsureSetup();
             //since WE GENERATED THIS USER, IF WE DONT SET THIS, THEY WIL NEVER EAVER BE FIRST TIME!
             facebookUser.SetupNewUser();

@@ -151,7 +151,7 @@ public class PachinkoBonusView : BonusView, IBonusView, IPachinkoBonusView, IVie
             }
 
             // ignore if we hit an object on any layer other than the drop area
-            if (ht.collider.gameObject.layer != 8)
+            if (ht.collider.gameObject.layer != (int)LayerNames.Touch)
             {
                 return;
             }

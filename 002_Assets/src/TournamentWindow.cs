@@ -451,7 +451,7 @@ public class TournamentWindow : MonoBehaviour {
 			{
 				int resultRank = UserManager.Instance.User.GetPlaceInTournament(machineName);
 				double prize = UserManager.Instance.User.GrantTournamentReward(machineName);
-				PersistedLogicManager.Instance.TournamentManger.CompleteTournament(machineName, 30, null);
+				PersistedLogicManager.Instance.TournamentManger.CompleteTournament(machineName, TournamentManger.DEFAULT_DELAY, null);
 
 				if (resultRank < 3)
 				{
@@ -468,12 +468,12 @@ public class TournamentWindow : MonoBehaviour {
 					uiLogic.UpdateCredits(UserManager.Instance.User.Credits, false);
 				}
 
-				SetResults(resultRank, (int)prize, 30);
+				SetResults(resultRank, (int)prize, TournamentManger.DEFAULT_DELAY);
 				ToggleScreen(SCREEN_RESULTS);
 			}
 			else
 			{
-				PersistedLogicManager.Instance.TournamentManger.RequestTournament(machineName, 30, null, null);
+				PersistedLogicManager.Instance.TournamentManger.RequestTournament(machineName, TournamentManger.DEFAULT_DELAY, null, null);
 				UserManager.Instance.User.ClearTournamentForMachine(machineName);
 				ToggleScreen(SCREEN_CONNECTING);
 			}

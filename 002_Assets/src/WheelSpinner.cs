@@ -90,7 +90,7 @@ public class WheelSpinner : MonoBehaviour
                 Ray ray = tk2dCamera.Instance.GetComponent<Camera>().ScreenPointToRay(position);
                 RaycastHit hit;
                 if (!Physics.Raycast(ray, out hit, Mathf.Infinity)) { return; }
-                if (hit.collider.gameObject.layer != 8) { return; }
+                if (hit.collider.gameObject.layer != (int)LayerNames.Touch) { return; }
 
                 lastWorldTouch = hit.point;
 
