@@ -676,18 +676,18 @@ namespace Engine
                     totalWeights += s.SyncHiddenWeight;
                 }
 
-                var woahNelly = Rand.NextDouble() * totalWeights;
+                var pickPoint = Rand.NextDouble() * totalWeights;
                 var chosenIndex = 0;
                 for (int i = 0; i < hiddenSymbols.Count; i++)
                 {
-                    if (woahNelly < hiddenSymbols[i].SyncHiddenWeight)
+                    if (pickPoint < hiddenSymbols[i].SyncHiddenWeight)
                     {
                         chosenIndex = i;
                         break;
                     }
                     else
                     {
-                        woahNelly -= hiddenSymbols[i].SyncHiddenWeight;
+                        pickPoint -= hiddenSymbols[i].SyncHiddenWeight;
                     }
                 }
 

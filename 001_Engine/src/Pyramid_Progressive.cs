@@ -30,7 +30,7 @@ namespace Engine
 
             bool HasScript = false;
             double AddedCredits = 0;
-            double TotalPickedCourtiers = 0;
+            double TotalPickedCredits = 0;
             // if this is the first time the user has played the minigame, require at least 5 credits to be picked
             if (!user.HasFlag("firstJackpotPlayed"))
             {
@@ -113,8 +113,8 @@ namespace Engine
                         { // check if the amount of prizes picked is less than the amount needed to win minigame,
                             continue;
                         }
-                        else if (TotalPickedCourtiers < AddedCredits && PickedWinning.UnscaledWin.Name == "EndBonus")
-                        { // otherwise, check if the amount of courtiers picked is insufficient for trial,
+                        else if (TotalPickedCredits < AddedCredits && PickedWinning.UnscaledWin.Name == "EndBonus")
+                        { // otherwise, check if the credits picked are fewer than the first play's minimum,
                             continue;
                         }
                     }
@@ -132,7 +132,7 @@ namespace Engine
 
                     if (PickedWinning.UnscaledWin.Name == "Credits")
                     {
-                        TotalPickedCourtiers += PickedWinning.UnscaledWin.Count;
+                        TotalPickedCredits += PickedWinning.UnscaledWin.Count;
                     }
 
                     if (PickedWinning.UnscaledWin.Name == "MoveUp")

@@ -25,8 +25,8 @@ namespace Engine
         public List<int>GetExtraIntData(){
             String extraDataString = this.ExtraData;
             String[] firstClump = extraDataString.Split('/');
-            String tHeDataPart = firstClump[0];
-            String[] splitDataUp = tHeDataPart.Split('|');
+            String dataPart = firstClump[0];
+            String[] splitDataUp = dataPart.Split('|');
 
             List<int> reelPositions = new List<int>();
             for (int j = 0; j < splitDataUp.Length; j++)

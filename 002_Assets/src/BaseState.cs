@@ -221,8 +221,8 @@ public class SpinningGameState : SlotsGameState
         }
 
         string[] resourceTypes = {"Lightning", "Fire", "Water"};
-        var endorsements = resourceWins.Where(w => resourceTypes.Contains(w.Payout.RewardType)).ToArray();
-        if(endorsements.Length > 0)
+        var highRollerResourceWins = resourceWins.Where(w => resourceTypes.Contains(w.Payout.RewardType)).ToArray();
+        if(highRollerResourceWins.Length > 0)
         {
             var stats = new Dictionary<string, object>();
             stats.Add("Lightning", LastSpin.AllWinnings().SumResource("Lightning"));

@@ -374,12 +374,12 @@ public class GameLogic: MonoBehaviour {
     }
 
     private void Instance_OnCreditsRedeemed(float obj) {
-        UILogic lobbyBouncer = (UILogic)FindObjectOfType(typeof(UILogic));
+        UILogic uiLogic = (UILogic)FindObjectOfType(typeof(UILogic));
             
-        RedeemedCreditsDialog dialog = lobbyBouncer.DialogManager.CreateDialog<RedeemedCreditsDialog>("RedeemCreditsDialog");
+        RedeemedCreditsDialog dialog = uiLogic.DialogManager.CreateDialog<RedeemedCreditsDialog>("RedeemCreditsDialog");
         dialog.Init(obj);
-        dialog.OnClose += lobbyBouncer.RedeemedCreditsDialog_OnClose;
-        lobbyBouncer.DialogManager.Queue(dialog, false);
+        dialog.OnClose += uiLogic.RedeemedCreditsDialog_OnClose;
+        uiLogic.DialogManager.Queue(dialog, false);
     }
 
     private void EnableHelpTrigger(bool enabled)

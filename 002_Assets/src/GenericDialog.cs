@@ -50,9 +50,9 @@ public class GenericDialog : DialogView {
 		var bodyHeight = BodyText.GetComponent<Renderer>().bounds.size.y;
 		
 		var sizeRaw = titleHeight + bodyHeight;
-		var DefaultSprenderSize = sizeRaw * hMulti;
+		var textHeight = sizeRaw * hMulti;
 		
-		var dHeight = paddingHeight + titleOffset + DefaultSprenderSize;
+		var dHeight = paddingHeight + titleOffset + textHeight;
 
 		Background.dimensions = new Vector2(DefaultWidth, dHeight);		
 		var trans = (bodyHeight - preAdjTextBounds) * 0.5f + titleHeight;

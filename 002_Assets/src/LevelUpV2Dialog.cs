@@ -75,8 +75,8 @@ public class LevelUpV2Dialog : DialogView {
 			VIPToasterTween = HOTween.From(OKButton.transform, 1.4f, new TweenParms()
 				.Prop("localPosition", OKButton.transform.localPosition + new Vector3(0.000001f, 0f, 0f))
 				.OnComplete(()=> {
-					var fabUI = (UILogic)FindObjectOfType(typeof(UILogic));
-					 VIPToaster = fabUI.ShowVIPToaster(new ToasterConfig {IgnoreDuration = true});
+					var uiLogic = (UILogic)FindObjectOfType(typeof(UILogic));
+					 VIPToaster = uiLogic.ShowVIPToaster(new ToasterConfig {IgnoreDuration = true});
 				}));
 		}
 	}
@@ -100,13 +100,13 @@ public class LevelUpV2Dialog : DialogView {
 	}
 
 	public void OnClose(bool animate = true){
-		var fabUI = (UILogic)FindObjectOfType(typeof(UILogic));
+		var uiLogic = (UILogic)FindObjectOfType(typeof(UILogic));
 
 		if(VIPToasterTween != null)
 			VIPToasterTween.Kill();
 
 		if(VIPToaster != null)
-			fabUI.Toaster.DismissToaster(VIPToaster);
+			uiLogic.Toaster.DismissToaster(VIPToaster);
 
 		if(animate){
 			HOTween.To(transform, .25f, new TweenParms()
