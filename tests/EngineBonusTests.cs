@@ -347,7 +347,7 @@ namespace Tests
 				Assert.True(bottomRowPrizes >= config.MinimumPicks);
 				Assert.Equal(1, picks.Count(p => p.Name == "EndBonus" || p.Name.Contains("Jackpot")));
 				if (picks.Last().Name == "EndBonus")
-					Assert.True(Sum(picks, "Credits") >= 5 * Bet);
+					Assert.True(Sum(picks, "Credits") >= PyramidProgressiveConfig.FtueMinWinMult * Bet);
 				Assert.Equal(config.PossibleResults.Sum(r => r.Count), picks.Count + hidden.Count);
 			}
 		}

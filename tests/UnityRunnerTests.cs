@@ -1,4 +1,4 @@
-// A first-commit script on the Unity stand-in's frame loop: UnityRunner runs queued actions on the next frames.
+// UnityRunner on the Unity stand-in's frame loop: runs queued actions on the next frames.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

@@ -1,19 +1,18 @@
-// A line mended in place (issue 6) deciding a job: UserManager.Save called SaveUser with the user
-// alone, while IPersistence.SaveUser takes the user and a completion. The mended call is what
-// writes the player to the device, so a saved player comes back with their credits on the next load.
+// UserManager.Save writes the player to the device through IPersistence.SaveUser (the user and a
+// completion), so a saved player comes back with their credits on the next load.
 using System;
 using System.IO;
 using Engine;
 using UnityEngine;
 using Xunit;
 
-public class MendTests
+public class UserSaveTests
 {
 	[Fact]
 	public void SavedPlayerLoadsBackWithTheirCredits()
 	{
 		Host.Reset();
-		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "mend-" + Guid.NewGuid().ToString("N"));
+		Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "user-save-" + Guid.NewGuid().ToString("N"));
 		User player = new User { Credits = 4321 };
 		player.EnsureSetup();
 		UserManager.Instance.User = player;
