@@ -54,5 +54,16 @@ namespace Tests
 			Assert.Equal(0, bundles.GetGift("Missing").Count);
 			Assert.Equal(1, BundleConfig.FindVersionNumber(TestData.Open("Bundles")));
 		}
+
+		[Fact]
+		public void AReelStopWithABlankLuckyWeightIsKeptWithLuckyWeightZero()
+		{
+			SlotConfig config;
+			using (Stream stream = File.OpenRead(Path.Combine(TestData.Root, "tests", "Data", "ClassicBarWithoutLuckyWeight.bytes")))
+				config = new SlotConfig(stream);
+
+			Assert.Equal(9, config.Layout[4].Count);
+			Assert.Equal(0, config.Layout[4].Single(s => s.Symbol.Name == "Bar").LuckyWeight);
+		}
 	}
 }

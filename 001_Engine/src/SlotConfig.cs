@@ -587,7 +587,7 @@ namespace Engine
 			excelReader.Read ();
 			while (excelReader.Read()) {
 				for (int i = 0; i < ReelCount; i++) {
-					if (excelReader.GetInt32 (i * 3) > 0 && !string.IsNullOrEmpty(excelReader.GetString(i * 3 + 1))) {
+					if (excelReader.GetInt32 (i * 3) > 0 && !string.IsNullOrEmpty(excelReader.GetString(i * 3 + 2))) {
 						int weight = excelReader.GetInt32 (i * 3);
 						int luckyWeight = excelReader.GetInt32 (i * 3 + 1);
 						string symbolName = excelReader.GetString (i * 3 + 2);
